@@ -1,0 +1,17 @@
+namespace System.Runtime.Versioning {
+
+	/// <summary>
+	/// Conditional("NEVER") drops every use of this attribute from metadata unless NEVER is
+	/// defined, so it only satisfies source references.
+	/// </summary>
+	[global::System.Diagnostics.Conditional ("NEVER")]
+	[global::System.AttributeUsage (global::System.AttributeTargets.Assembly | global::System.AttributeTargets.Module | global::System.AttributeTargets.Class | global::System.AttributeTargets.Struct | global::System.AttributeTargets.Enum | global::System.AttributeTargets.Constructor | global::System.AttributeTargets.Method | global::System.AttributeTargets.Property | global::System.AttributeTargets.Field | global::System.AttributeTargets.Event | global::System.AttributeTargets.Interface, AllowMultiple = true, Inherited = false)]
+	internal sealed class SupportedOSPlatformAttribute : global::System.Attribute {
+		/// <summary>
+		/// The platform name is accepted and discarded; nothing reads it.
+		/// </summary>
+		public SupportedOSPlatformAttribute (string platformName)
+		{
+		}
+	}
+}
