@@ -65,7 +65,8 @@ namespace JalnoTec.Core
             Blackberry,
             Emulator,
             Browser,
-            Unknown
+            Unknown,
+            Mobile
         }
 
         public enum NetworkState

@@ -1,4 +1,4 @@
-using JalnoTec.Core.Models.Enums;
+using static JalnoTec.Core.Enums;
 namespace JalnoTec.Core.Models
 {
     /// <summary>

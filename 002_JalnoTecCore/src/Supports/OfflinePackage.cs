@@ -60,7 +60,7 @@ namespace JalnoTec.Core.Supports
                 }
                 // Normal extract will throw the exception if the directory or file exist
                 // Custom method to overwrite on exist
-                ZipFile.OpenRead(Path.Combine(AppConfiguration.OfflineMode.Package, Version)).ExtractToDirectory(AppConfiguration.OfflineMode.WebFolder, true);
+                Extensions.ExtractToDirectory(ZipFile.OpenRead(Path.Combine(AppConfiguration.OfflineMode.Package, Version)), AppConfiguration.OfflineMode.WebFolder, true);
 
                 LocalDatabase db = new LocalDatabase();
                 db.SaveStoreAsync(new LocalStore()

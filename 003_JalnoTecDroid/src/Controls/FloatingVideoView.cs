@@ -7,7 +7,7 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using JalnoTec.Core.Constants.Global;
+using static JalnoTec.Core.Constants.Global;
 using JalnoTec.Droid.Integration;
 using JalnoTec.Droid.Utils;
 using System;

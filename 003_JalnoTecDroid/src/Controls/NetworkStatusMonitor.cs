@@ -1,7 +1,7 @@
 using System;
 using Android.Content;
 using Android.Net;
-using JalnoTec.Core.Enums;
+using static JalnoTec.Core.Enums;
 using AndroidX.AppCompat.App;
 
 namespace JalnoTec.Droid.Controls
@@ -29,7 +29,7 @@ namespace JalnoTec.Droid.Controls
 
 		public void UpdateNetworkStatus()
 		{
-			_state = NetworkState.UNKNOWN;
+			_state = NetworkState.Unknown;
 			ConnectivityManager cm = (ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
 			NetworkInfo activeNetwork = cm.ActiveNetworkInfo;
 			// Connecting counts as connected. Any active network that is not Wi-Fi is reported as
@@ -37,14 +37,14 @@ namespace JalnoTec.Droid.Controls
 			if(activeNetwork != null && activeNetwork.IsConnectedOrConnecting){
 				if (activeNetwork.Type == ConnectivityType.Wifi)
 				{
-					_state = NetworkState.CONNECTED_WIFI;
+					_state = NetworkState.ConnectedWifi;
 				}
 				else
 				{
-					_state = NetworkState.CONNECTED_CELLULAR;
+					_state = NetworkState.ConnectedData;
 				}
 			}else{
-				_state = NetworkState.DISCONNECTED;
+				_state = NetworkState.Disconnected;
 			}
 
 		}

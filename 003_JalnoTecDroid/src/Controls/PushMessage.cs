@@ -1,5 +1,5 @@
 using System;
-using JalnoTec.Core.Enums;
+using static JalnoTec.Core.Enums;
 using Android.Util;
 
 namespace JalnoTec.Droid.Controls

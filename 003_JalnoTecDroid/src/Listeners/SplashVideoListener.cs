@@ -2,7 +2,7 @@ using Android.Content;
 using Android.Media;
 using Android.Views;
 using Android.Widget;
-using JalnoTec.Core.Constants.Global;
+using static JalnoTec.Core.Constants.Global;
 
 namespace JalnoTec.Droid.Listeners
 {

@@ -7,7 +7,7 @@ using Android.Util;
 using Android.Views;
 using Android.Webkit;using Android.Widget;
 using Java.IO;
-using JalnoTec.Core.Constants.Global;
+using static JalnoTec.Core.Constants.Global;
 using JalnoTec.Core.Settings;
 using JalnoTec.Droid.Controls;
 using JalnoTec.Droid.Integration;

@@ -13,7 +13,6 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using JalnoTec.Droid;
 using JalnoTec.Droid.Activity;
-using JalnoTec.Droid.Activity.BiometricPurchase;
 using JalnoTec.Droid.Settings;
 using JalnoTec.Droid.Utils;
 using Application = Android.App.Application;

@@ -18,7 +18,7 @@ using JalnoTec.Droid.Utils;
 using System;
 using System.Text.RegularExpressions;
 
-using AppStateSettings = JalnoTec.Core.Constants.Global.AppStateSettings;
+using static JalnoTec.Core.Constants.Global;
 
 namespace JalnoTec.Droid.Views
 {

@@ -9,7 +9,7 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using AndroidX.Core.Content;
-using JalnoTec.Core.Constants.Global;
+using static JalnoTec.Core.Constants.Global;
 using JalnoTec.Core.Settings;
 using JalnoTec.Core.Supports;
 using JalnoTec.Droid.Listeners;

@@ -18,6 +18,7 @@ using JalnoTec.Droid.Renderers.WebView;
 using JalnoTec.Droid.Settings;
 using JalnoTec.Droid.Utils;
 using static Android.Views.View;
+using static JalnoTec.Core.Enums;
 using Debug = System.Diagnostics.Debug;
 
 namespace JalnoTec.Droid.Views

@@ -11,7 +11,7 @@ using Android.Util;
 using Android.Webkit;
 using Android.Widget;
 using Java.IO;
-using JalnoTec.Core.Constants.Global;
+using static JalnoTec.Core.Constants.Global;
 using JalnoTec.Droid.Settings;
 using JalnoTec.Droid.Utils;
 using System;

@@ -1,0 +1,8 @@
+using System;
+namespace JalnoTec.Core.Services
+{
+    public interface IMedException
+    {
+        void PrintStackTrace();
+    }
+}
