@@ -120,6 +120,7 @@ namespace JalnoTec.Droid
             biometricService = new BiometricService(this);
             authService = new AuthService(this);
             batteryOptimizationService = new BatteryOptimizationService(this);
+            pharmacyService = new PharmacyService(this);
             layoutScreen = new LayoutScreen(this);
             catalogueView = new CatalogueView(this);
 
@@ -1578,7 +1579,7 @@ namespace JalnoTec.Droid
         public long FILE_EXPIRY_TIME { get; set; } = 7776000000L; // 90 * 24 * 3600 * 1000;
 
         public bool isGPSEnabled { get; set; } = true;
-        private bool IS_SCREEN_SIZE_SUPPORTED = true;
+        private bool IS_SCREEN_SIZE_SUPPORTED => JalnoTec.Core.Constants.Constants.IS_SCREEN_SIZE_SUPPORTED;
 
         public bool IsConnected()
         {

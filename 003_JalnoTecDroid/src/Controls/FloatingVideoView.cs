@@ -141,8 +141,8 @@ namespace JalnoTec.Droid.Controls
                     vVideo.SetBackgroundColor(Color.Transparent);
                 }
 
-                FrameLayout messageLayer = (FrameLayout) ((Activity)context).FindViewById(Resource.Id.layoutMessageDetail);
-                FloatingVideoView fve = (FloatingVideoView)((Activity)context).FindViewById(Resource.Id.fvVideo);
+                FrameLayout messageLayer = (FrameLayout) ((Android.App.Activity)context).FindViewById(Resource.Id.layoutMessageDetail);
+                FloatingVideoView fve = (FloatingVideoView)((Android.App.Activity)context).FindViewById(Resource.Id.fvVideo);
 
                 if(fve != null)
                 {

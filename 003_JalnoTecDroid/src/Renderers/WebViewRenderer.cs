@@ -50,7 +50,7 @@ namespace JalnoTec.Droid.Renderers
             WrapperWebView.SetBackgroundColor(Color.ParseColor("#E5E5E5"));
 
             WrapperWebView.FocusableInTouchMode = true;
-            WrapperWebView.Id = Resource.Id.vVideo;
+            WrapperWebView.Id = Resource.Id.webview;
             WrapperWebView.Settings.JavaScriptEnabled = true;
             WrapperWebView.Settings.CacheMode = (CacheModes)AppConfiguration.CACHE_MODE;
             WrapperWebView.Settings.UserAgentString = WrapperWebView.Settings.UserAgentString + " AppVersion/" + Utilities.GetAppVersionNumber();

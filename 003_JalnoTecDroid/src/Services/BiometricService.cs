@@ -87,7 +87,7 @@ namespace JalnoTec.Droid.Services
         private void BiometricUnlockDisable()
         {
             // The web side gets "Success" whatever the delete returned.
-            bool result = new LocalDatabase().DeleteStoreByKeyAndGroupAsync("BiometricUnlock", AppConfiguration.OfflineMode.Group.Api).Result;
+            bool result = new LocalDatabase().DeleteStoreByKeyAndGroupAsync("BiometricUnlock", AppConfiguration.OfflineMode.Group.Api).Result > 0;
             mainActivity.PostActionToWebView("BiometricUnlockDisable", "Success");
         }
 
@@ -117,7 +117,7 @@ namespace JalnoTec.Droid.Services
                 Value = GetHashedPassword(pin),
                 CreateDate = DateTime.UtcNow
             };
-            bool result = new LocalDatabase().SaveStoreAsync(pinLocalstore).Result;
+            bool result = new LocalDatabase().SaveStoreAsync(pinLocalstore).Result > 0;
             mainActivity.PostActionToWebView("PinUnlockEnable", "Success");
         }
 
@@ -182,7 +182,7 @@ namespace JalnoTec.Droid.Services
                                 Key = "BiometricUnlock",
                                 Value = "true",
                                 CreateDate = DateTime.UtcNow
-                            }).Result;
+                            }).Result > 0;
                             mainActivity.PostActionToWebView("BiometricUnlockEnable", "Success");
                             break;
                     }

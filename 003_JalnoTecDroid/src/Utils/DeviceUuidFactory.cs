@@ -46,7 +46,7 @@ namespace JalnoTec.Droid.Utils
                     // Sources are tried in order: Android ID, Wi-Fi MAC, MEID, then a random UUID.
                     // Name-based UUIDs are built from the ASCII bytes of the source, so the same
                     // source always gives the same UUID.
-                    string androidId = Settings.Secure.GetString(context.ContentResolver, Settings.Secure.AndroidId);
+                    string androidId = Android.Provider.Settings.Secure.GetString(context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
 
                     // Use the Android ID unless it's broken, in which case fallback on ad hoc method
                     try
