@@ -1360,7 +1360,7 @@ namespace JalnoTec.Droid
                 {
                     if (!string.IsNullOrEmpty(Core.Constants.Global.CURRENT_SCREEN))
                     {
-                        if (Regex.IsMatch(Core.Constants.Global.CURRENT_SCREEN, "^/home$", RegexOptions.IgnoreCase))
+                        if (Regex.IsMatch(Core.Constants.Global.CURRENT_SCREEN, "^/?home$", RegexOptions.IgnoreCase))
                         {
                             new AlertDialog.Builder(context)
                                           .SetMessage("Are you sure you want to exit?")
@@ -1370,7 +1370,7 @@ namespace JalnoTec.Droid
 
                             return true;
                         }
-                        else if (Regex.IsMatch(Core.Constants.Global.CURRENT_SCREEN, "^/(pre-login$|\\?)", RegexOptions.IgnoreCase))
+                        else if (Regex.IsMatch(Core.Constants.Global.CURRENT_SCREEN, "^/?(pre-login$|\\?)", RegexOptions.IgnoreCase))
                         {
                             this.Finish();
                             return true;

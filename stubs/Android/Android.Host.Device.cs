@@ -101,8 +101,14 @@ namespace Android.Host
         public static void Start(Assembly appAssembly, string dataFolder)
         {
             Os.BecomeMainThread();
+            // A new phone each start: nothing runs, is set or is shown yet.
+            stack.Clear(); services.Clear(); alarms.Clear(); notifications.Clear(); permissionRequests.Clear();
+            locationListeners.Clear(); managers.Clear(); Dialogs.Clear(); Receivers.Clear(); Screen.Clear();
+            biometric = null; scanner = null; Online = true;
             app = appAssembly;
             dataDir = Path.GetFullPath(dataFolder);
+            // As on Android, the personal folder (HOME) is the app's files folder.
+            System.Environment.SetEnvironmentVariable("HOME", Dir("files").Path);
             PackageName = Manifest(() => AppResources.PackageName) ?? app.GetName().Name.ToLowerInvariant();
             var file = Path.Combine(Dir(".").Path, "permissions.txt");
             granted = new HashSet<string>(System.IO.File.Exists(file) ? System.IO.File.ReadAllLines(file) : new string[0]);

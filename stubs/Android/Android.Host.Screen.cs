@@ -56,6 +56,15 @@ namespace Android.Host
             }
         }
 
+        // A new phone: no window is shown.
+        public static void Clear()
+        {
+            lock (windows)
+            {
+                windows.Clear();
+            }
+        }
+
         public static void Close(Window window)
         {
             lock (windows)

@@ -15,9 +15,10 @@ namespace JalnoTec.Core.Constants
         public static string CURRENT_SCREEN = "";
 
         /// <summary>
-        /// Screens that are reloaded when a newer front-end is out.
+        /// Screens (as UpdateScreen stores them, without the leading slash) that are reloaded when a
+        /// newer front-end is out.
         /// </summary>
-        public static List<string> RELOADED_SCREENS = new List<string>() { "/home", "/pre-login" };
+        public static List<string> RELOADED_SCREENS = new List<string>() { "home", "pre-login" };
 
         public static string URL_TAKE_THE_TOUR = "https://app.example/videos/take-the-tour.mp4";
 

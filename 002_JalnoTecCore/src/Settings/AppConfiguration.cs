@@ -28,7 +28,7 @@ namespace JalnoTec.Core.Settings
 
         public static class OfflineMode
         {
-            static readonly string DataFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            static readonly string DataFolder = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 
             public static string WebFolder { get; set; } = Path.Combine(DataFolder, "offline", "web");
             public static string DbFolder { get; set; } = Path.Combine(DataFolder, "offline.db3");

@@ -1,0 +1,159 @@
+// The host example: does what the Android host does for the app on the Android stand-in. Sets the
+// application up, starts the MainLauncher activity through its lifecycle, then plays the host's
+// part for the commands read from standard input, one a line, pumping the main queue after each.
+//   dotnet run --project stubs/AndroidHost -- [--backend http://127.0.0.1:5080] [--data DIR]
+//       [--screen WIDTHxHEIGHT] [--country au|gb|..]
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.Host;
+using JalnoTec.Core.Settings;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        var options = new Dictionary<string, string>();
+        for (var i = 0; i + 1 < args.Length; i += 2)
+        {
+            options[args[i].TrimStart('-')] = args[i + 1];
+        }
+        if (options.TryGetValue("backend", out var backend))
+        {
+            // Points the app's REST endpoints, production placeholders by default, at this machine.
+            foreach (var region in AppConfiguration.REST_SERVICE_ENDPOINT.Keys.ToList())
+            {
+                AppConfiguration.REST_SERVICE_ENDPOINT[region] = backend;
+            }
+        }
+        if (options.TryGetValue("screen", out var screen))
+        {
+            var size = screen.Split('x');
+            Screen.Width = int.Parse(size[0]);
+            Screen.Height = int.Parse(size[1]);
+        }
+        if (options.TryGetValue("country", out var country))
+        {
+            Device.Country = country;
+        }
+        var data = options.TryGetValue("data", out var folder) ? folder : Path.Combine(Path.GetTempPath(), "jalnotec-device");
+
+        Device.Start(typeof(JalnoTec.Droid.MainActivity).Assembly, data);
+        Os.Pump();
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                continue;
+            }
+            var rest = words.Length > 1 ? words[1] : "";
+            try
+            {
+                if (!Run(words[0], rest))
+                {
+                    Os.Show("unknown command: " + line);
+                }
+            }
+            catch (Exception ex)
+            {
+                Os.Show("host: " + ex.Message);
+            }
+            Os.Pump();
+        }
+        return 0;
+    }
+
+    static bool Run(string command, string rest)
+    {
+        var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (command)
+        {
+            case "js":
+                var result = Screen.Js(words[0], rest.Substring(words[0].Length).TrimStart());
+                if (result != null)
+                {
+                    Os.Show("js returns: " + result);
+                }
+                return true;
+            case "click":
+                if (!Screen.Click(AppResources.IdOf(rest)))
+                {
+                    Os.Show("no view " + rest + " is shown");
+                }
+                return true;
+            case "dialog":
+                if (!Device.PressDialogButton(rest))
+                {
+                    Os.Show("no dialog button " + rest);
+                }
+                return true;
+            case "back":
+                Device.Back();
+                return true;
+            case "pause":
+                Device.Pause();
+                return true;
+            case "resume":
+                Device.Resume();
+                return true;
+            case "restart":
+                Device.Restart();
+                return true;
+            case "online":
+            case "offline":
+                Device.SetOnline(command == "online");
+                return true;
+            case "alarms":
+                foreach (var alarm in Device.Alarms())
+                {
+                    Os.Show("alarm " + alarm);
+                }
+                return true;
+            case "fire":
+                Os.Show("alarms fired: " + Device.FireDueAlarms(words.Length > 0 ? DateTime.Parse(rest) : (DateTime?)null));
+                return true;
+            case "boot":
+                Device.Boot();
+                return true;
+            case "tapnotification":
+                Device.TapNotification(int.Parse(rest));
+                return true;
+            case "tap":
+                // tap key=value ... [data=<uri>]: a notification's or a link's intent.
+                var extras = words.Select(w => w.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
+                extras.Remove("data", out var uri);
+                Device.Tap(extras, uri);
+                return true;
+            case "result":
+                Device.Result(int.Parse(words[0]), words.Length > 1 && words[1] == "ok");
+                return true;
+            case "permit":
+                Device.Permit(words[0], words.Length > 1 && words[1] == "yes");
+                return true;
+            case "biometric":
+                Device.Biometric(rest);
+                return true;
+            case "scan":
+                Device.Scan(rest);
+                return true;
+            case "photo":
+                Device.Photo(rest);
+                return true;
+            case "location":
+                Device.Location(double.Parse(words[0]), double.Parse(words[1]));
+                return true;
+            case "battery":
+                // battery exempt|restricted: the app's battery-optimisation setting.
+                Device.IgnoringBatteryOptimizations = rest == "exempt";
+                return true;
+            case "wait":
+                Os.Pump(int.Parse(rest));
+                return true;
+        }
+        return false;
+    }
+}
