@@ -67,6 +67,28 @@ static class Program
         return 0;
     }
 
+    static void Describe(Android.Views.View view, string indent)
+    {
+        if (view == null || view.Visibility != Android.Views.ViewStates.Visible)
+        {
+            return;
+        }
+        var name = view.Id > 0 ? " #" + AppResources.NameOf(view.Id) : "";
+        var colour = view.Background is Android.Graphics.Drawables.ColorDrawable c ? " colour #" + c.Color.ToArgb().ToString("X8") : "";
+        var text = view is Android.Widget.TextView t && !string.IsNullOrEmpty(t.Text) ? " \"" + t.Text + "\"" : "";
+        if (name + colour + text != "")
+        {
+            Os.Show(indent + view.GetType().Name + name + colour + text);
+        }
+        if (view is Android.Views.ViewGroup group)
+        {
+            for (var i = 0; i < group.ChildCount; i++)
+            {
+                Describe(group.GetChildAt(i), indent + "  ");
+            }
+        }
+    }
+
     static bool Run(string command, string rest)
     {
         var words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -149,6 +171,10 @@ static class Program
             case "battery":
                 // battery exempt|restricted: the app's battery-optimisation setting.
                 Device.IgnoringBatteryOptimizations = rest == "exempt";
+                return true;
+            case "screen":
+                // What the person sees on the app's screen: each shown view with an id, a colour or text.
+                Describe(Device.Current?.Window.DecorView, "");
                 return true;
             case "wait":
                 Os.Pump(int.Parse(rest));

@@ -21,14 +21,16 @@ namespace JalnoTec.Tests
         readonly StringWriter screen = new StringWriter();
         readonly TextWriter console = Console.Out;
 
-        public string Data { get; } = Directory.CreateTempSubdirectory("jalnotec-phone-").FullName;
+        public string Data { get; }
 
         // The back-end replacement's address (started once for the test run).
         public static string Backend => backend.Value;
 
         // region: saved before the start (null: none). endpoint: where the app's REST calls go.
-        public Phone(string region = "au", string endpoint = null, bool online = true)
+        // data: the app data folder of an earlier start (the app starts again), else a new one.
+        public Phone(string region = "au", string endpoint = null, bool online = true, string data = null)
         {
+            Data = data ?? Directory.CreateTempSubdirectory("jalnotec-phone-").FullName;
             foreach (var key in new[] { "au", "gb" })
             {
                 AppConfiguration.REST_SERVICE_ENDPOINT[key] = endpoint ?? Backend;
@@ -41,6 +43,7 @@ namespace JalnoTec.Tests
             // A new process each start: the statics the app keeps per process start empty.
             StateSettings.REGION_NAME = "";
             OfflinePackage.Version = null;
+            JalnoTec.Core.Constants.Constants.IS_SCREEN_SIZE_SUPPORTED = true;
             Directory.CreateDirectory(files);
             if (region != null)
             {

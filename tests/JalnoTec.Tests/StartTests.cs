@@ -1,6 +1,12 @@
 // The start job: splash, region chooser or saved region, config check, site load.
 using System;
+using System.Diagnostics;
+using System.IO;
+using Android.Graphics.Drawables;
 using Android.Host;
+using Android.Widget;
+using JalnoTec.Droid;
+using JalnoTec.Droid.Settings;
 using Xunit;
 
 namespace JalnoTec.Tests
@@ -44,6 +50,82 @@ namespace JalnoTec.Tests
                 Assert.Contains("Could not connect.", phone.Shown);
                 Assert.DoesNotContain("Update Required", phone.Shown);
             }
+        }
+    
+        [Theory]
+        [InlineData("star", "background_star")]
+        [InlineData("unknown", "background_jalnotec")]
+        [InlineData(null, "background_jalnotec")]
+        public void Splash_frame_has_the_saved_white_label_colour(string whiteLabel, string colour)
+        {
+            string data;
+            using (var first = new Phone())
+            {
+                data = first.Data;
+                if (whiteLabel != null)
+                {
+                    Preferences.GetInstance(Device.Current).SaveStringPreference("whiteLabelName", whiteLabel);
+                }
+            }
+            using (var phone = new Phone(data: data))
+            {
+                var frame = Device.Current.FindViewById(Resource.Id.fl_splashscreen_final_frame);
+                var expected = Device.Current.Resources.GetColor(AppResources.IdOf("color", colour));
+                Assert.Equal(expected.ToArgb(), ((ColorDrawable)frame.Background).Color.ToArgb());
+            }
+        }
+
+        [Fact]
+        public void Declining_a_region_closes_the_app()
+        {
+            using (var phone = new Phone(region: null))
+            {
+                var activity = Device.Current;
+                phone.Do(() => Screen.Click(AppResources.IdOf("btn_no_region")));
+                Assert.True(activity.IsFinishing);
+                Assert.DoesNotContain("WebView loads", phone.Shown);
+            }
+        }
+
+        [Fact]
+        public void A_screen_under_240_pixels_wide_is_not_supported()
+        {
+            var width = Screen.Width;
+            Screen.Width = 200;
+            try
+            {
+                using (var phone = new Phone())
+                {
+                    var main = (MainActivity)Device.Current;
+                    var text = (TextView)main.flMain.GetChildAt(main.flMain.ChildCount - 1);
+                    Assert.StartsWith("You need a device with a larger screen", text.Text);
+                    Assert.DoesNotContain("WebView loads", phone.Shown);
+                }
+            }
+            finally
+            {
+                Screen.Width = width;
+            }
+        }
+    
+        [Fact]
+        public void Host_example_starts_the_app_and_plays_the_person()
+        {
+            var host = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/AndroidHost/bin",
+                new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name, "net10.0/AndroidHost.dll"));
+            var data = Directory.CreateTempSubdirectory("jalnotec-host-").FullName;
+            var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{host}\" --backend {Phone.Backend} --data {data}")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+            process.StandardInput.WriteLine("screen");
+            process.StandardInput.WriteLine("click btn_au_region");
+            process.StandardInput.Close();
+            var shown = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.Contains("Button #btn_au_region \"Australia\"", shown);
+            Assert.Contains("WebView loads " + Phone.Backend + "/?mode=online", shown);
         }
     }
 }

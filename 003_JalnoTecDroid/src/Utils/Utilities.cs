@@ -500,13 +500,13 @@ namespace JalnoTec.Droid.Utils
 
         public static string UnescapeXML(string param)
         {
-            // &amp; is replaced first, so an escaped entity like &amp;lt; turns into the text &lt;
+            // &amp; is replaced last, so an escaped entity like &amp;lt; turns into the text &lt;
             // and not into <. The input must not be null.
-            return param.Replace("&amp;", "&")
-                .Replace("&lt;", "<")
+            return param.Replace("&lt;", "<")
                 .Replace("&gt;", ">")
                 .Replace("&quot;", "\"")
-                .Replace("&apos;", "\'");
+                .Replace("&apos;", "\'")
+                .Replace("&amp;", "&");
         }
 
         /// <summary>
