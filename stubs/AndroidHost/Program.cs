@@ -2,7 +2,7 @@
 // application up, starts the MainLauncher activity through its lifecycle, then plays the host's
 // part for the commands read from standard input, one a line, pumping the main queue after each.
 //   dotnet run --project stubs/AndroidHost -- [--backend http://127.0.0.1:5080] [--data DIR]
-//       [--screen WIDTHxHEIGHT] [--country au|gb|..]
+//       [--screen WIDTHxHEIGHT] [--country au|gb|..] [--biometric none]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +36,10 @@ static class Program
         if (options.TryGetValue("country", out var country))
         {
             Device.Country = country;
+        }
+        if (options.TryGetValue("biometric", out var biometric) && biometric == "none")
+        {
+            Device.BiometricStatus = 12; // BIOMETRIC_ERROR_NO_HARDWARE: a phone without a sensor
         }
         var data = options.TryGetValue("data", out var folder) ? folder : Path.Combine(Path.GetTempPath(), "jalnotec-device");
 
