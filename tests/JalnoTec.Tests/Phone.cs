@@ -44,6 +44,9 @@ namespace JalnoTec.Tests
             StateSettings.REGION_NAME = "";
             OfflinePackage.Version = null;
             JalnoTec.Core.Constants.Constants.IS_SCREEN_SIZE_SUPPORTED = true;
+            JalnoTec.Core.Constants.Global.APP_NOTIFICATION_READY = false;
+            JalnoTec.Core.Constants.Global.CURRENT_SCREEN = "";
+            StateSettings.QueueNotification.Clear();
             Directory.CreateDirectory(files);
             if (region != null)
             {
