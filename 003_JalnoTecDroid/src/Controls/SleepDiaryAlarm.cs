@@ -93,9 +93,9 @@ namespace JalnoTec.Droid.Controls
                 for (int i = 0; i < savedAlarms.Length(); i++)
                 {
                     JSONObject alarm = savedAlarms.GetJSONObject(i);
-                    // Keeps every alarm whose diaryId differs from the given value, ignoring case.
+                    // Keeps every alarm whose responseId differs from the given value, ignoring case.
                     // Survivors are renumbered 1..n so each ID stays equal to position + 1.
-                    if (!responseId.Equals(alarm.OptString(DIARYID, ""), StringComparison.OrdinalIgnoreCase))
+                    if (!responseId.Equals(alarm.OptString(RESPONSEID, ""), StringComparison.OrdinalIgnoreCase))
                     {
                         alarm.Put(ID, newAlarms.Length() + 1);
                         newAlarms.Put(alarm);
