@@ -1434,6 +1434,7 @@ namespace JalnoTec.Droid
             base.OnResume();
 
             isActivityPaused = false;
+            Activity.AuthCallbackActivity.Cancel();
             Core.Constants.Global.AppStateSettings.whiteLabelName = Preferences.GetInstance(this).LoadStringPreference("whiteLabelName");
 
             if (Core.Constants.Global.AppStateSettings.APP_IS_READY)

@@ -34,7 +34,8 @@ namespace Android.Content.PM
         public int Uid { get; internal set; } = 10123;
     }
 
-    // The installed packages are this app and Device.InstalledPackages (name and version).
+    // The installed packages are this app and Device.InstalledPackages (name and version); those in
+    // Device.DisabledPackages are turned off.
     public class PackageManager : Java.Lang.Object
     {
         public const string FeatureTelephony = "android.hardware.telephony";
@@ -55,7 +56,7 @@ namespace Android.Content.PM
         }
 
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) =>
-            new ApplicationInfo { Enabled = GetPackageInfo(packageName, flags) != null };
+            new ApplicationInfo { Enabled = GetPackageInfo(packageName, flags) != null && !Device.DisabledPackages.Contains(packageName) };
 
         public bool HasSystemFeature(string name) => true;
 

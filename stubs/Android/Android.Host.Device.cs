@@ -87,6 +87,11 @@ namespace Android.Host
             ["com.android.chrome"] = "120.0.6099.144", ["com.google.android.apps.maps"] = "11.110.0", ["com.android.vending"] = "39.1.19"
         };
 
+        public static HashSet<string> DisabledPackages { get; } = new HashSet<string>();
+
+        // The page that the other app on top (a browser tab) was asked to open; null when none is.
+        public static string OtherAppPage => (stack.LastOrDefault() as Other)?.Intent.Data?.ToString();
+
         public static string PackageName { get; private set; } = "app";
         public static string VersionName => Manifest(() => AppResources.VersionName) ?? "1.0";
         public static int VersionCode => Manifest(() => AppResources.VersionCode);

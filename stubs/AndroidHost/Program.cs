@@ -12,6 +12,8 @@ using JalnoTec.Core.Settings;
 
 static class Program
 {
+    static readonly System.Net.Http.HttpClient browser = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false });
+
     static int Main(string[] args)
     {
         var options = new Dictionary<string, string>();
@@ -149,6 +151,41 @@ static class Program
             case "battery":
                 // battery exempt|restricted: the app's battery-optimisation setting.
                 Device.IgnoringBatteryOptimizations = rest == "exempt";
+                return true;
+            case "browser":
+                // The person goes through the page in the browser tab on top, following its redirects;
+                // one to another scheme (the app's sign-in redirect) opens as a tapped link does.
+                var page = Device.OtherAppPage;
+                if (page == null)
+                {
+                    Os.Show("no browser tab is open");
+                }
+                while (page != null && page.StartsWith("http"))
+                {
+                    var answer = browser.GetAsync(page).Result;
+                    Os.Show("Browser shows " + page + ": " + (int)answer.StatusCode + " " + (answer.Headers.Location?.ToString() ?? answer.Content.ReadAsStringAsync().Result));
+                    page = answer.Headers.Location?.ToString();
+                }
+                if (page != null)
+                {
+                    Device.Tap(null, page);
+                }
+                return true;
+            case "package":
+                // package <name> <version>|off|none: an app is installed at that version, turned off or removed.
+                Device.DisabledPackages.Remove(words[0]);
+                if (words[1] == "off")
+                {
+                    Device.DisabledPackages.Add(words[0]);
+                }
+                else if (words[1] == "none")
+                {
+                    Device.InstalledPackages.Remove(words[0]);
+                }
+                else
+                {
+                    Device.InstalledPackages[words[0]] = words[1];
+                }
                 return true;
             case "wait":
                 Os.Pump(int.Parse(rest));

@@ -13,9 +13,11 @@ namespace JalnoTec.Droid.Activity
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            // Opened without a redirect, the sign-in was given up.
-            Callbacks?.Invoke(Intent.Data == null ? "UserCancel" : Intent.DataString);
+            Callbacks?.Invoke(Intent.DataString);
             Finish();
         }
+
+        // The app is back on top without a redirect (the tab was closed): a waiting sign-in was given up.
+        public static void Cancel() => Callbacks?.Invoke("UserCancel");
     }
 }
