@@ -600,6 +600,7 @@ namespace JalnoTec.Droid
                             splashScreenView.RemoveSplash();
 
                             Core.Constants.Global.AppStateSettings.APP_IS_READY = true;
+                            ExecuteOfflineNotificationToWebView();
 
                             if (!StateSettings.IsConnectedInternet && !Global.APP_NOTIFICATION_READY && Preferences.GetInstance(this.ApplicationContext).LoadBooleanPreference("AutoLoginOn"))
                             {
@@ -1994,6 +1995,7 @@ namespace JalnoTec.Droid
                 // So need to reload the website to get latest status
                 if (isCurrentlyConnected && lastOfflineStatus)
                 {
+                    StateSettings.IsConnectedInternet = isCurrentlyConnected;
                     lastOfflineStatus = !StateSettings.IsConnectedInternet;
 
                     // auto login still arrived in offline mode   

@@ -97,14 +97,14 @@ namespace Android.Host
         public static Activity Current => stack.LastOrDefault() as Activity;
 
         // Sets the app up (package from its manifest, data in dataFolder) and starts its MainLauncher
-        // activity. The calling thread becomes the main thread.
-        public static void Start(Assembly appAssembly, string dataFolder)
+        // activity, with the network up or down. The calling thread becomes the main thread.
+        public static void Start(Assembly appAssembly, string dataFolder, bool online = true)
         {
             Os.BecomeMainThread();
             // A new phone each start: nothing runs, is set or is shown yet.
             stack.Clear(); services.Clear(); alarms.Clear(); notifications.Clear(); permissionRequests.Clear();
             locationListeners.Clear(); managers.Clear(); Dialogs.Clear(); Receivers.Clear(); Screen.Clear();
-            biometric = null; scanner = null; Online = true;
+            biometric = null; scanner = null; Online = online;
             app = appAssembly;
             dataDir = Path.GetFullPath(dataFolder);
             // As on Android, the personal folder (HOME) is the app's files folder.

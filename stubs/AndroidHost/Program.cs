@@ -2,7 +2,7 @@
 // application up, starts the MainLauncher activity through its lifecycle, then plays the host's
 // part for the commands read from standard input, one a line, pumping the main queue after each.
 //   dotnet run --project stubs/AndroidHost -- [--backend http://127.0.0.1:5080] [--data DIR]
-//       [--screen WIDTHxHEIGHT] [--country au|gb|..]
+//       [--screen WIDTHxHEIGHT] [--country au|gb|..] [--network online|offline]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +39,7 @@ static class Program
         }
         var data = options.TryGetValue("data", out var folder) ? folder : Path.Combine(Path.GetTempPath(), "jalnotec-device");
 
-        Device.Start(typeof(JalnoTec.Droid.MainActivity).Assembly, data);
+        Device.Start(typeof(JalnoTec.Droid.MainActivity).Assembly, data, !options.TryGetValue("network", out var network) || network != "offline");
         Os.Pump();
 
         string line;

@@ -21,14 +21,16 @@ namespace JalnoTec.Tests
         readonly StringWriter screen = new StringWriter();
         readonly TextWriter console = Console.Out;
 
-        public string Data { get; } = Directory.CreateTempSubdirectory("jalnotec-phone-").FullName;
+        public string Data { get; }
 
         // The back-end replacement's address (started once for the test run).
         public static string Backend => backend.Value;
 
         // region: saved before the start (null: none). endpoint: where the app's REST calls go.
-        public Phone(string region = "au", string endpoint = null, bool online = true)
+        // online: the network at the start. data: an earlier phone's Data, to start the app again.
+        public Phone(string region = "au", string endpoint = null, bool online = true, string data = null)
         {
+            Data = data ?? Directory.CreateTempSubdirectory("jalnotec-phone-").FullName;
             foreach (var key in new[] { "au", "gb" })
             {
                 AppConfiguration.REST_SERVICE_ENDPOINT[key] = endpoint ?? Backend;
@@ -47,11 +49,7 @@ namespace JalnoTec.Tests
                 Region.SetSelectedRegion(region);
             }
             Console.SetOut(screen);
-            Device.Start(typeof(JalnoTec.Droid.MainActivity).Assembly, Data);
-            if (!online)
-            {
-                Device.SetOnline(false);
-            }
+            Device.Start(typeof(JalnoTec.Droid.MainActivity).Assembly, Data, online);
             Os.Pump();
         }
 
