@@ -27,7 +27,7 @@ namespace JalnoTec.Tests
         public static string Backend => backend.Value;
 
         // region: saved before the start (null: none). endpoint: where the app's REST calls go.
-        // data: the app data folder of an earlier start (the app starts again), else a new one.
+        // online: the network at the start. data: an earlier phone's Data, to start the app again.
         public Phone(string region = "au", string endpoint = null, bool online = true, string data = null)
         {
             Data = data ?? Directory.CreateTempSubdirectory("jalnotec-phone-").FullName;
@@ -53,11 +53,7 @@ namespace JalnoTec.Tests
                 Region.SetSelectedRegion(region);
             }
             Console.SetOut(screen);
-            Device.Start(typeof(JalnoTec.Droid.MainActivity).Assembly, Data);
-            if (!online)
-            {
-                Device.SetOnline(false);
-            }
+            Device.Start(typeof(JalnoTec.Droid.MainActivity).Assembly, Data, online);
             Os.Pump();
         }
 
