@@ -80,6 +80,8 @@ namespace Android.Host
         public static int BiometricStatus { get; set; } = BiometricManager.BiometricSuccess;
         public static RingerMode RingerMode { get; set; } = RingerMode.Normal;
         public static string Country { get; set; }
+        // Host names the phone's network resolves to an address on this machine (name -> "127.0.0.1:port").
+        public static Dictionary<string, string> Hosts { get; } = new Dictionary<string, string>();
         public static bool LocationEnabled { get; set; } = true;
         public static Location LastLocation { get; private set; }
         public static Dictionary<string, string> InstalledPackages { get; } = new Dictionary<string, string>

@@ -47,6 +47,19 @@ namespace Android.Host
         }
 
         /// <summary>
+        /// Runs work on a worker thread; until it ends, the main queue waits for what it posts.
+        /// </summary>
+        public static void Background(Action work)
+        {
+            Interlocked.Increment(ref dueSoon);
+            Task.Run(() =>
+            {
+                try { work(); }
+                finally { Interlocked.Decrement(ref dueSoon); }
+            });
+        }
+
+        /// <summary>
         /// Runs on the main thread, now when called from it, else through the queue.
         /// </summary>
         public static void RunOnMain(Action action)

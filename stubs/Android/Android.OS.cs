@@ -133,7 +133,7 @@ namespace Android.OS
 
         public AsyncTask<TParams, TProgress, TResult> Execute(params TParams[] @params)
         {
-            System.Threading.Tasks.Task.Run(() =>
+            Os.Background(() =>
             {
                 try
                 {

@@ -69,7 +69,8 @@ namespace Java.Net
             using var cancel = new System.Threading.CancellationTokenSource(timeout > 0 ? timeout : System.Threading.Timeout.Infinite);
             try
             {
-                response = client.Send(new HttpRequestMessage(new HttpMethod(RequestMethod), Uri), HttpCompletionOption.ResponseContentRead, cancel.Token);
+                var uri = Android.Host.Device.Hosts.TryGetValue(Uri.Host, out var address) ? new Uri(Uri.Scheme + "://" + address + Uri.PathAndQuery) : Uri;
+                response = client.Send(new HttpRequestMessage(new HttpMethod(RequestMethod), uri), HttpCompletionOption.ResponseContentRead, cancel.Token);
             }
             catch (System.Exception e) when (e is HttpRequestException || e is OperationCanceledException)
             {

@@ -1,5 +1,6 @@
 // Stand-in for the Android platform: Play Core's in-app review and its tasks. No Play Store here:
-// the review card is shown as a line and the tasks complete.
+// the review card is shown as a line and the tasks complete; the review request fails while the
+// phone is offline.
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
@@ -17,12 +18,13 @@ namespace Xamarin.Google.Android.Play.Core.Tasks
     {
         readonly Java.Lang.Object result;
 
-        internal Task(Java.Lang.Object result)
+        internal Task(Java.Lang.Object result, bool successful = true)
         {
             this.result = result;
+            IsSuccessful = successful;
         }
 
-        public bool IsSuccessful => true;
+        public bool IsSuccessful { get; }
 
         public Java.Lang.Object GetResult(Java.Lang.Class exceptionType) => result;
 
@@ -54,7 +56,7 @@ namespace Xamarin.Google.Android.Play.Core.Review
 
         sealed class ReviewManager : Java.Lang.Object, IReviewManager
         {
-            public Task RequestReviewFlow() => new Task(new ReviewInfo());
+            public Task RequestReviewFlow() => new Task(new ReviewInfo(), Device.Online);
 
             public Task LaunchReviewFlow(Activity activity, ReviewInfo reviewInfo)
             {

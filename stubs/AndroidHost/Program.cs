@@ -2,7 +2,7 @@
 // application up, starts the MainLauncher activity through its lifecycle, then plays the host's
 // part for the commands read from standard input, one a line, pumping the main queue after each.
 //   dotnet run --project stubs/AndroidHost -- [--backend http://127.0.0.1:5080] [--data DIR]
-//       [--screen WIDTHxHEIGHT] [--country au|gb|..]
+//       [--screen WIDTHxHEIGHT] [--country au|gb|..] [--resolve NAME=127.0.0.1:PORT,...]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +36,14 @@ static class Program
         if (options.TryGetValue("country", out var country))
         {
             Device.Country = country;
+        }
+        if (options.TryGetValue("resolve", out var resolve))
+        {
+            // Host names the app calls (e.g. the pharmacy logo's) that the phone finds on this machine.
+            foreach (var pair in resolve.Split(',').Select(p => p.Split('=', 2)))
+            {
+                Device.Hosts[pair[0]] = pair[1];
+            }
         }
         var data = options.TryGetValue("data", out var folder) ? folder : Path.Combine(Path.GetTempPath(), "jalnotec-device");
 
@@ -149,6 +157,14 @@ static class Program
             case "battery":
                 // battery exempt|restricted: the app's battery-optimisation setting.
                 Device.IgnoringBatteryOptimizations = rest == "exempt";
+                return true;
+            case "touch":
+                // touch x1 y1 x2 y2: a finger drags across the screen (same points: a tap).
+                var p = words.Select(float.Parse).ToArray();
+                Screen.Touch(p[0], p[1], p[2], p[3]);
+                return true;
+            case "keyboard":
+                Screen.Keyboard(rest == "show");
                 return true;
             case "wait":
                 Os.Pump(int.Parse(rest));
