@@ -3,6 +3,7 @@
 // part for the commands read from standard input, one a line, pumping the main queue after each.
 //   dotnet run --project stubs/AndroidHost -- [--backend http://127.0.0.1:5080] [--data DIR]
 //       [--screen WIDTHxHEIGHT] [--country au|gb|..] [--biometric none] [--network online|offline]
+//       [--resolve NAME=127.0.0.1:PORT,...]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +43,14 @@ static class Program
         if (options.TryGetValue("biometric", out var biometric) && biometric == "none")
         {
             Device.BiometricStatus = 12; // BIOMETRIC_ERROR_NO_HARDWARE: a phone without a sensor
+        }
+        if (options.TryGetValue("resolve", out var resolve))
+        {
+            // Host names the app calls (e.g. the pharmacy logo's) that the phone finds on this machine.
+            foreach (var pair in resolve.Split(',').Select(p => p.Split('=', 2)))
+            {
+                Device.Hosts[pair[0]] = pair[1];
+            }
         }
         var data = options.TryGetValue("data", out var folder) ? folder : Path.Combine(Path.GetTempPath(), "jalnotec-device");
 
@@ -216,6 +225,14 @@ static class Program
                 {
                     Device.InstalledPackages[words[0]] = words[1];
                 }
+                return true;
+            case "touch":
+                // touch x1 y1 x2 y2: a finger drags across the screen (same points: a tap).
+                var p = words.Select(float.Parse).ToArray();
+                Screen.Touch(p[0], p[1], p[2], p[3]);
+                return true;
+            case "keyboard":
+                Screen.Keyboard(rest == "show");
                 return true;
             case "wait":
                 Os.Pump(int.Parse(rest));
