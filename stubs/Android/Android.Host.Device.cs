@@ -502,6 +502,11 @@ namespace Android.Host
             activity.Create();
             activity.ResumeNow();
             previous?.StopNow();
+            var texts = Texts(activity.Window.DecorView);
+            if (texts != "")
+            {
+                Os.Show("Screen: " + texts.Replace("\n", " / "));
+            }
         }
 
         static void Close(Activity activity)

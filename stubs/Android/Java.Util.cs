@@ -96,10 +96,14 @@ namespace Java.Util
             }
         }
 
+        // As in Java, worked out on a copy: the fields set stay as they are (a month set on the 31st
+        // reads the length of the month it overflows into, yet a day set next stays in that month).
         public int GetActualMaximum(CalendarField field)
         {
-            Complete();
-            return field == CalendarField.DayOfMonth ? DateTime.DaysInMonth(wall.Year, wall.Month) : throw new Java.Lang.IllegalArgumentException("field " + field);
+            var copy = new Calendar(zone, 0) { wall = wall };
+            copy.pending.AddRange(pending);
+            copy.Complete();
+            return field == CalendarField.DayOfMonth ? DateTime.DaysInMonth(copy.wall.Year, copy.wall.Month) : throw new Java.Lang.IllegalArgumentException("field " + field);
         }
 
         public bool Before(Java.Lang.Object when) => when is Calendar other && TimeInMillis < other.TimeInMillis;

@@ -306,8 +306,8 @@ namespace JalnoTec.Droid.Services
         {
             try
             {
-                // The reminder's alarm is not cancelled here. The reschedule below only sets
-                // enabled reminders, so a deleted reminder's alarm already set stays active.
+                // cancel all take-my-meds alarm
+                CancelAllAlarms(context, TakeMyMeds_LoadAlert(context), TakeMyMeds_LoadPrivacyMode(context));
                 var notifications = LoadTakeMyMedsNotifications(context);
                 var newNotifications = new JSONArray();
                 
@@ -547,6 +547,7 @@ namespace JalnoTec.Droid.Services
                             // Calendar months are numbered from 0, so the stored month is used
                             // directly. The month is set before reading its length so that the
                             // clamp uses the right month.
+                            calendar.Set(CalendarField.DayOfMonth, 1); // on the 31st, April would overflow into May
                             calendar.Set(CalendarField.Month, month);
                             int maxMonth = calendar.GetActualMaximum(CalendarField.DayOfMonth);
                             calendar.Set(CalendarField.DayOfMonth, weekday > maxMonth ? maxMonth : weekday);
