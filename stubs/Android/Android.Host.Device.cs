@@ -116,9 +116,15 @@ namespace Android.Host
             Do(() => Launch(Launcher(null), null, -1));
         }
 
-        // The back key: to the top activity's dialog, else to the app on top.
+        // The back key: closes the barcode scanner, else goes to the top activity's dialog, else to
+        // the app on top.
         public static void Back() => Do(() =>
         {
+            if (scanner != null)
+            {
+                Scan(null);
+                return;
+            }
             var dialog = Dialogs.LastOrDefault(d => d.Context == stack.LastOrDefault());
             if (dialog != null)
             {

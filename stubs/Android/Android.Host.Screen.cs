@@ -237,7 +237,8 @@ namespace Android.Host
         {
             public void OnReceiveValue(Java.Lang.Object value)
             {
-                Os.Show("WebView file chooser gets " + (value?.ToString() ?? "nothing"));
+                var uris = (value as Java.Lang.Boxed<Java.Lang.Object[]>)?.Value;
+                Os.Show("WebView file chooser gets " + (uris == null ? value?.ToString() ?? "nothing" : string.Join(", ", uris.Select(u => u.ToString()))));
             }
         }
     }

@@ -86,15 +86,15 @@ namespace Android.OS
         UpsideDownCake = 34
     }
 
-    // A recent phone: a Pixel 7 on Android 14.
+    // A recent phone: a Pixel 7 on Android 14 (the host may set an older SDK level).
     public static class Build
     {
         public static string Model => "Pixel 7";
 
         public static class VERSION
         {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.UpsideDownCake;
-            public static string Sdk => "34";
+            public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.UpsideDownCake;
+            public static string Sdk => ((int)SdkInt).ToString();
         }
     }
 

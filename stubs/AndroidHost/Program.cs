@@ -2,7 +2,7 @@
 // application up, starts the MainLauncher activity through its lifecycle, then plays the host's
 // part for the commands read from standard input, one a line, pumping the main queue after each.
 //   dotnet run --project stubs/AndroidHost -- [--backend http://127.0.0.1:5080] [--data DIR]
-//       [--screen WIDTHxHEIGHT] [--country au|gb|..]
+//       [--screen WIDTHxHEIGHT] [--country au|gb|..] [--sdk LEVEL]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +36,10 @@ static class Program
         if (options.TryGetValue("country", out var country))
         {
             Device.Country = country;
+        }
+        if (options.TryGetValue("sdk", out var sdk))
+        {
+            Android.OS.Build.VERSION.SdkInt = (Android.OS.BuildVersionCodes)int.Parse(sdk);
         }
         var data = options.TryGetValue("data", out var folder) ? folder : Path.Combine(Path.GetTempPath(), "jalnotec-device");
 
@@ -142,6 +146,10 @@ static class Program
                 return true;
             case "photo":
                 Device.Photo(rest);
+                return true;
+            case "choose":
+                // choose <accept types> [capture]: the person taps the page's file input.
+                Screen.ChooseFile(words[0], words.Length > 1 && words[1] == "capture");
                 return true;
             case "location":
                 Device.Location(double.Parse(words[0]), double.Parse(words[1]));
