@@ -169,6 +169,8 @@ namespace JalnoTec.Tests
                 Assert.Equal("\"\"", Posted(phone.Action("GpsLocationStatus"), "GpsLocationStatus"));
                 Assert.Contains("Location no longer in use", phone.Action("ToggleGPS", "0"));
                 Assert.DoesNotContain("UpdateLocation", phone.Do(() => Device.Location(-33.9, 151.3)));
+                shown = phone.Action("ToggleGPS", "window.gpsOn()");
+                Assert.True(shown.Contains("Location in use") && shown.Contains("WebView runs window.gpsOn()"), shown);
                 Assert.Contains("maps?saddr=-33.8688,151.2093&daddr=Town Hall", phone.Action("SpawnMapDirections", "Town Hall"));
             }
         }

@@ -20,7 +20,8 @@ namespace JalnoTec.Droid.Services
         private static Listener listener;
 
         // Asks for the permission first (MainActivity.OnRequestPermissionsResult goes on); with it,
-        // follows the device's location until StopRequestingUpdates.
+        // runs the script waiting on the check and follows the device's location until
+        // StopRequestingUpdates.
         public static void InitiateLocationServices(Context context)
         {
             if (!IsPermitted(context))
@@ -36,6 +37,7 @@ namespace JalnoTec.Droid.Services
                 return;
             }
 
+            ((MainActivity)context).RunScriptAfterCheckPermission();
             if (Global.AppStateSettings.MyLocation_Latitude != 0 || Global.AppStateSettings.MyLocation_Longitude != 0)
             {
                 ((MainActivity)context).PostActionToWebView("GetGpsLocation", new { latitude = Global.AppStateSettings.MyLocation_Latitude, longitude = Global.AppStateSettings.MyLocation_Longitude }, null);
