@@ -2,8 +2,8 @@
 // application up, starts the MainLauncher activity through its lifecycle, then plays the host's
 // part for the commands read from standard input, one a line, pumping the main queue after each.
 //   dotnet run --project stubs/AndroidHost -- [--backend http://127.0.0.1:5080] [--data DIR]
-//       [--screen WIDTHxHEIGHT] [--country au|gb|..] [--biometric none] [--network online|offline]
-//       [--resolve NAME=127.0.0.1:PORT,...]
+//       [--screen WIDTHxHEIGHT] [--country au|gb|..] [--sdk LEVEL] [--biometric none]
+//       [--network online|offline] [--resolve NAME=127.0.0.1:PORT,...]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +51,10 @@ static class Program
             {
                 Device.Hosts[pair[0]] = pair[1];
             }
+        }
+        if (options.TryGetValue("sdk", out var sdk))
+        {
+            Android.OS.Build.VERSION.SdkInt = (Android.OS.BuildVersionCodes)int.Parse(sdk);
         }
         var data = options.TryGetValue("data", out var folder) ? folder : Path.Combine(Path.GetTempPath(), "jalnotec-device");
 
@@ -179,6 +183,10 @@ static class Program
                 return true;
             case "photo":
                 Device.Photo(rest);
+                return true;
+            case "choose":
+                // choose <accept types> [capture]: the person taps the page's file input.
+                Screen.ChooseFile(words[0], words.Length > 1 && words[1] == "capture");
                 return true;
             case "location":
                 Device.Location(double.Parse(words[0]), double.Parse(words[1]));
