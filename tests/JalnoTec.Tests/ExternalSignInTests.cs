@@ -1,11 +1,7 @@
 // The external sign-in job: sign-in and sign-out through a browser tab (OIDC) at the identity
 // provider stand-in, and whether the phone can show custom tabs.
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -18,7 +14,7 @@ namespace JalnoTec.Tests
 {
     public class ExternalSignInTests
     {
-        static readonly Lazy<string> provider = new Lazy<string>(StartProvider);
+        static readonly Lazy<string> provider = new Lazy<string>(() => Phone.StartStub("IdentityProvider", ""));
         static readonly HttpClient browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 
         static string Config => JsonConvert.SerializeObject(new
@@ -142,31 +138,5 @@ namespace JalnoTec.Tests
         }
 
         static string Pad(string b64) => b64.Replace('-', '+').Replace('_', '/').PadRight(b64.Length + (4 - b64.Length % 4) % 4, '=');
-
-        static string StartProvider()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/IdentityProvider/bin",
-                new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name, "net10.0/IdentityProvider.dll"));
-            var url = $"http://127.0.0.1:{port}";
-            var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {url}") { WorkingDirectory = Path.GetDirectoryName(dll) });
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill();
-            for (var i = 0; i < 100; i++)
-            {
-                try
-                {
-                    browser.GetStringAsync(url + "/.well-known/openid-configuration").Wait();
-                    return url;
-                }
-                catch (AggregateException)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-            throw new InvalidOperationException("The identity provider stand-in did not start: " + dll);
-        }
     }
 }

@@ -84,14 +84,17 @@ namespace JalnoTec.Tests
         }
 
         // Starts a back-end replacement with these settings (e.g. "--MinimumVersion 9.0").
-        public static string StartBackend(string settings)
+        public static string StartBackend(string settings) => StartStub("Backend", settings);
+
+        // Starts the web stub stubs/<project> on a free local port; returns its address once it listens.
+        public static string StartStub(string project, string settings)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Backend/bin",
-                new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name, "net10.0/Backend.dll"));
+            var dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs", project, "bin",
+                new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name, "net10.0", project + ".dll"));
             var url = $"http://127.0.0.1:{port}";
             var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {url} {settings}")
             {
@@ -113,7 +116,7 @@ namespace JalnoTec.Tests
                     Thread.Sleep(100);
                 }
             }
-            throw new InvalidOperationException("The back-end replacement did not start: " + dll);
+            throw new InvalidOperationException("The stub did not start: " + dll);
         }
     }
 }
