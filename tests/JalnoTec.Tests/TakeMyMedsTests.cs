@@ -131,7 +131,7 @@ namespace JalnoTec.Tests
             {
                 phone.Action("TakeMyMeds_SavePrivacyMode", privacy);
                 phone.Action("TakeMyMeds_SaveAlertSound", sound);
-                var at = DateTime.Now.AddHours(1);
+                var at = HalfPast();
                 Save(phone, at, ",\"medsWithLabels\":\"1:Aspirin###2:Vitamin D\"");
                 Device.RingerMode = ringer;
                 Assert.Contains("Notification 5: Morning | JalnoTec: Medication doses due" + expected, phone.Do(() => Device.FireDueAlarms(at)));
@@ -143,7 +143,7 @@ namespace JalnoTec.Tests
         {
             using (var phone = Start())
             {
-                var at = DateTime.Now.AddHours(1);
+                var at = HalfPast();
                 var shown = Save(phone, at, ",\"alertType\":1");
                 Assert.Contains("Dialog: Full-screen alarm", shown);
                 Assert.Contains("\"alertType\":0", phone.Do(() => Device.PressDialogButton("Use notification")));
@@ -157,7 +157,7 @@ namespace JalnoTec.Tests
             using (var phone = Start())
             {
                 phone.Do(() => Device.Permit("SYSTEM_ALERT_WINDOW", true));
-                var at = DateTime.Now.AddHours(1);
+                var at = HalfPast();
                 Assert.DoesNotContain("Dialog:", Save(phone, at, ",\"alertType\":1"));
                 var shown = phone.Do(() => Device.FireDueAlarms(at));
                 Assert.Contains("Screen: Morning " + Time(at) + " | [Yes] | [Cancel]", shown);
@@ -183,6 +183,13 @@ namespace JalnoTec.Tests
 
         static string Save(Phone phone, DateTime at, string more = "", string id = "1") =>
             phone.Action("TakeMyMeds_SaveNotification", "{\"label\":\"Morning\",\"time\":\"" + Time(at) + "\",\"state\":1" + more + "}", id);
+
+        // An hour from now, 30 s into its minute: the alarm (seconds cleared, not milliseconds) is due by then.
+        static DateTime HalfPast()
+        {
+            var at = DateTime.Now.AddHours(1);
+            return at.AddSeconds(30 - at.Second);
+        }
 
         static string Time(DateTime t) => (t.Hour % 12 == 0 ? 12 : t.Hour % 12) + t.ToString(":mm") + (t.Hour < 12 ? "AM" : "PM");
 
