@@ -234,8 +234,8 @@ namespace Android.Host
         });
 
         // A tap on a notification or link: a new intent (extras, whole numbers as ints; data a URI or
-        // null) to the activity whose manifest filter takes it, else the launcher: OnNewIntent when it
-        // runs, else it starts.
+        // null) to the activity whose manifest filter takes it, else a notification's to the launcher and
+        // a link's nowhere: OnNewIntent when it runs, else it starts.
         public static void Tap(IDictionary<string, string> extras, string data = null) => Do(() =>
         {
             var intent = new Intent(data == null ? Intent.ActionMain : Intent.ActionView, data == null ? null : Android.Net.Uri.Parse(data));
@@ -251,6 +251,11 @@ namespace Android.Host
                 }
             }
             var type = Handlers("activity", intent).FirstOrDefault();
+            if (type == null && data != null)
+            {
+                Os.Show("No app opens " + data);
+                return;
+            }
             Launch(type == null ? Launcher(intent) : intent.AddFlags(ActivityFlags.NewTask), null, -1, type);
         });
 
@@ -445,10 +450,11 @@ namespace Android.Host
         static string Attribute(XElement e, string name) => (string)e.Attribute(AppResources.AndroidNs + name);
 
         // The app's components (activity, receiver) whose manifest intent-filter takes the intent's
-        // action, and its data's scheme when it has data.
+        // action, and its data's scheme (and host, where the filter names one) when it has data.
         static List<Type> Handlers(string tag, Intent intent) => Manifest(() => AppResources.Manifest.Descendants(tag)
             .Where(c => c.Elements("intent-filter").Any(f => f.Elements("action").Any(a => Attribute(a, "name") == intent.Action)
-                && (intent.Data == null || f.Elements("data").Any(d => Attribute(d, "scheme") == intent.Data.Scheme))))
+                && (intent.Data == null || f.Elements("data").Any(d => Attribute(d, "scheme") == intent.Data.Scheme
+                    && (Attribute(d, "host") ?? intent.Data.Host) == intent.Data.Host))))
             .Select(c => Attribute(c, "name"))
             .Select(n => app.GetTypes().FirstOrDefault(t => n == t.GetCustomAttribute<ActivityAttribute>()?.Name || n.EndsWith("." + t.Name)))
             .Where(t => t != null).ToList()) ?? new List<Type>();

@@ -58,8 +58,8 @@ namespace JalnoTec.Tests
 
         [Theory]
         [InlineData("https://lewis.app/reset?user=bob&token=t0k", "\"kind\":\"ResetPassword\",\"value\":{\"user\":\"bob\",\"token\":\"t0k\"}")]
-        [InlineData("https://site.example/escripts/abc123", "\"kind\":\"EScriptNotification\",\"value\":{\"value\":\"abc123\"}")]
-        [InlineData("https://site.example/", null)]
+        [InlineData("https://app.example/escripts/abc123", "\"kind\":\"EScriptNotification\",\"value\":{\"value\":\"abc123\"}")]
+        [InlineData("https://app.example/", null)]
         public void A_link_opens_the_reset_or_the_escript(string link, string notice)
         {
             using (var phone = new Phone())
