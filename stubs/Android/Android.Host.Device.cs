@@ -757,12 +757,16 @@ namespace Android.Host
             _ => value.ToString()
         };
 
-        // The texts of a view and the views in it; button labels in brackets.
+        // The texts of a view and the views in it that are shown; button labels in brackets.
         internal static string Texts(View view)
         {
             var texts = new List<string>();
             void Walk(View v)
             {
+                if (v.Visibility != ViewStates.Visible)
+                {
+                    return;
+                }
                 if (v is TextView tv && !string.IsNullOrEmpty(tv.Text))
                 {
                     texts.Add(v is Button ? "[" + tv.Text + "]" : tv.Text);

@@ -46,6 +46,11 @@ namespace Android.Views
             {
                 view.Id = AppResources.IdOf("id", id.Substring(id.IndexOf('/') + 1));
             }
+            var visibility = (string)element.Attribute(AppResources.AndroidNs + "visibility");
+            if (visibility != null)
+            {
+                view.Visibility = Enum.Parse<ViewStates>(visibility, true);
+            }
             var text = (string)element.Attribute(AppResources.AndroidNs + "text");
             if (text != null && view is TextView textView)
             {

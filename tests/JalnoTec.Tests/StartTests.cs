@@ -99,6 +99,7 @@ namespace JalnoTec.Tests
                     var main = (MainActivity)Device.Current;
                     var text = (TextView)main.flMain.GetChildAt(main.flMain.ChildCount - 1);
                     Assert.StartsWith("You need a device with a larger screen", text.Text);
+                    Assert.DoesNotContain("[Australia]", phone.Shown);
                     Assert.DoesNotContain("WebView loads", phone.Shown);
                 }
             }
