@@ -57,15 +57,15 @@ namespace JalnoTec.Tests
         }
 
         [Fact]
-        public async Task A_path_outside_the_folder_gets_no_answer()
+        public async Task A_path_outside_the_folder_gets_a_404()
         {
             // HttpClient would remove the "..", so the request is written by hand.
             using var tcp = new TcpClient();
             await tcp.ConnectAsync(IPAddress.Loopback, HttpListenerRxService.GetIpAddress().Port);
             var stream = tcp.GetStream();
             await stream.WriteAsync(Encoding.ASCII.GetBytes("GET /../secret.txt HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n"));
-            using var timeout = new CancellationTokenSource(1500);
-            await Assert.ThrowsAnyAsync<OperationCanceledException>(async () => await stream.ReadExactlyAsync(new byte[1], timeout.Token));
+            using var timeout = new CancellationTokenSource(5000);
+            Assert.StartsWith("HTTP/1.1 404 NotFound\r\n", await new StreamReader(stream).ReadToEndAsync(timeout.Token));
         }
     }
 

@@ -2,6 +2,7 @@
 // and the OfflineMode_Request store.
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using Android.Host;
@@ -94,6 +95,7 @@ namespace JalnoTec.Tests
             {
                 Assert.Contains("WebView loads " + Local + "?mode=offline&", phone.Shown);
                 Assert.Contains("JalnoTec (offline)", Get(Local + "index.html"));
+                Assert.Equal(HttpStatusCode.NotFound, Client.GetAsync(Local + "missing.png").Result.StatusCode);
                 Assert.Contains("\"callback\":\"GetOfflineStatus\",\"data\":true", phone.Action("GetOfflineStatus"));
             }
             using (var phone = new Phone(online: false))

@@ -117,9 +117,10 @@ namespace JalnoTec.Core.Services
                     if (!IsInsideFolder(OfflineMode.WebFolder, fileName)
                         || !System.IO.File.Exists(System.IO.Path.Combine(OfflineMode.WebFolder, fileName)))
                     {
-                        // The 404 is only set on the object and never sent.
+                        // A file the package doesn't hold gets a 404 with no body.
                         response.StatusCode = 404;
                         response.ResponseReason = HttpStatusCode.NotFound.ToString();
+                        await httpSender.SendTcpResponseAsync((IHttpRequest)request, response).ConfigureAwait(false);
                         return;
                     }
                 }
