@@ -171,7 +171,9 @@ namespace Android.Graphics
         {
             var bytes = new MemoryStream();
             stream.CopyTo(bytes);
-            var sk = SKBitmap.Decode(bytes.ToArray());
+            // SKBitmap.Decode throws on data no codec takes; Android answers null.
+            using var codec = SKCodec.Create(new SKMemoryStream(bytes.ToArray()));
+            var sk = codec == null ? null : SKBitmap.Decode(codec);
             if (sk == null)
             {
                 return null;

@@ -52,6 +52,23 @@ namespace JalnoTec.Tests
             }
         }
 
+        // A photo that is no image: the app's error, an empty photo, and the camera can open again.
+        [Fact]
+        public void A_photo_that_is_no_image_shows_the_error_and_posts_an_empty_photo()
+        {
+            using (var phone = new Phone())
+            {
+                phone.Do(() => { Device.Permit("CAMERA", true); Device.Permit("READ_MEDIA_IMAGES", true); });
+                phone.Action("TakeScriptPhoto", "token", "7");
+                var text = Path.GetTempFileName();
+                File.WriteAllText(text, "no image");
+                var shown = phone.Do(() => Device.Photo(text));
+                Assert.Contains("Dialog: Snap-n-Send Error | Failed to read file.", shown);
+                Assert.Equal("\"\"", Posted(shown, "TakeScriptPhoto"));
+                Assert.Contains("IMAGE_CAPTURE", phone.Action("TakeScriptPhoto", "token", "8"));
+            }
+        }
+
         // The photo is turned by its EXIF orientation, then scaled to 1024 px on its short side.
         [Theory]
         [InlineData(400, 300, 1, 1365, 1024, "left")]
