@@ -322,6 +322,9 @@ namespace Android.Content
 
     public class ActivityNotFoundException : Java.Lang.RuntimeException
     {
+        public ActivityNotFoundException(string message) : base(message)
+        {
+        }
     }
 
     public sealed class ContentValues : Java.Lang.Object

@@ -470,6 +470,12 @@ namespace Android.Host
 
         internal static void StartActivity(Context from, Intent intent, int requestCode)
         {
+            // Another app's activity (named, or the store's for a market link) needs that app installed.
+            var package = intent.Component?.Type == null ? intent.Component?.Name.Split('/')[0] ?? (intent.Data?.Scheme == "market" ? "com.android.vending" : null) : null;
+            if (package != null && package != PackageName && !InstalledPackages.ContainsKey(package))
+            {
+                throw new ActivityNotFoundException("No Activity found to handle " + Describe(intent));
+            }
             var copy = new Intent(intent);
             if (!(from is Activity))
             {

@@ -1,6 +1,7 @@
 // The page's other actions: rate app, rich message, pharmacy logo, time zone, reskin, links out,
 // back key, touch and scroll, keyboard, video, reload and the front-end version check.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using Android.Host;
@@ -154,6 +155,32 @@ namespace JalnoTec.Tests
             using (var phone = Ready())
             {
                 Assert.Contains(shown, phone.Action(action, data));
+            }
+        }
+
+        // Without the maps app a map opens as a plain link; without the store, the market's toasts.
+        [Fact]
+        public void Without_maps_or_the_store_the_map_is_a_plain_link_and_the_store_a_toast()
+        {
+            var installed = new Dictionary<string, string>(Device.InstalledPackages);
+            try
+            {
+                Device.InstalledPackages.Remove("com.google.android.apps.maps");
+                Device.InstalledPackages.Remove("com.android.vending");
+                using (var phone = Ready())
+                {
+                    Assert.Contains("Activity starts: android.intent.action.VIEW http://maps.google.com/maps?q=1 Main St&t=m", phone.Action("SpawnMap", "1 Main St"));
+                    Assert.Contains("Toast: Couldn't launch the market", Rate(phone, false, true));
+                    phone.Action("PromptRateAppDialog");
+                    Assert.Contains("Toast: Google Play not found.", phone.Do(() => Screen.Click(AppResources.IdOf("button_play"))));
+                }
+            }
+            finally
+            {
+                foreach (var package in installed)
+                {
+                    Device.InstalledPackages[package.Key] = package.Value;
+                }
             }
         }
 
