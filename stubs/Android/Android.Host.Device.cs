@@ -641,7 +641,10 @@ namespace Android.Host
 
         internal static bool CanDrawOverlays => Granted(Overlay);
 
-        internal static bool NotificationsEnabled => Granted(Android.Manifest.Permission.PostNotifications);
+        // POST_NOTIFICATIONS is a runtime permission from SDK 33; below, notifications are on unless
+        // the person turned them off.
+        internal static bool NotificationsEnabled => (int)Build.VERSION.SdkInt >= 33
+            ? Granted(Android.Manifest.Permission.PostNotifications) : !granted.Contains("-" + Android.Manifest.Permission.PostNotifications);
 
         internal static void Notify(int id, Notification notification)
         {
@@ -665,9 +668,11 @@ namespace Android.Host
         internal static bool Granted(string permission) =>
             granted.Contains(permission) || !asked.Contains(permission.Substring(permission.LastIndexOf('.') + 1));
 
+        // A refusal is kept too, as "-" and the name.
         static void Grant(string permission, bool yes)
         {
-            if (yes ? granted.Add(permission) : granted.Remove(permission))
+            var (on, off) = yes ? (permission, "-" + permission) : ("-" + permission, permission);
+            if (granted.Add(on) | granted.Remove(off))
             {
                 System.IO.File.WriteAllLines(Path.Combine(Dir(".").Path, "permissions.txt"), granted);
             }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using Android.Host;
+using Android.OS;
 using JalnoTec.Core.Constants;
 using JalnoTec.Core.Settings;
 using JalnoTec.Droid;
@@ -138,6 +139,28 @@ namespace JalnoTec.Tests
                 Assert.Contains("{\"isNotificationEnable\":true}", phone.Action("AllowNotification", "1"));
                 phone.Do(Device.Boot);
                 Assert.DoesNotContain("POST_NOTIFICATIONS", phone.Do(Device.Resume));
+            }
+        }
+
+        // Below SDK 33 notifications are on unless the person turned them off.
+        [Fact]
+        public void Below_sdk_33_notifications_are_on_until_turned_off()
+        {
+            Build.VERSION.SdkInt = (BuildVersionCodes)32;
+            try
+            {
+                using (var phone = new Phone())
+                {
+                    phone.Action("WebViewReady");
+                    phone.Action("NotificationReady", "true");
+                    Assert.Contains("{\"isNotificationEnable\":true}", phone.Action("AllowNotification", "1"));
+                    phone.Do(() => Device.Permit("POST_NOTIFICATIONS", false));
+                    Assert.Contains("Activity starts: android.settings.APP_NOTIFICATION_SETTINGS", phone.Action("AllowNotification", "1"));
+                }
+            }
+            finally
+            {
+                Build.VERSION.SdkInt = BuildVersionCodes.UpsideDownCake;
             }
         }
     }
