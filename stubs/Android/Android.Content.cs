@@ -36,6 +36,7 @@ namespace Android.Content
         public virtual ApplicationInfo ApplicationInfo => PackageManager.GetApplicationInfo(PackageName, 0);
         public virtual ContentResolver ContentResolver => ContentResolver.Instance;
         public virtual Java.IO.File CacheDir => Device.Dir("cache");
+        public virtual Java.IO.File FilesDir => Device.Dir("files");
         public virtual Java.IO.File ExternalCacheDir => Device.Dir("sdcard/Android/data/" + PackageName + "/cache");
         public virtual Java.Util.Concurrent.IExecutor MainExecutor => Device.MainExecutor;
 

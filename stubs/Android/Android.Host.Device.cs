@@ -388,7 +388,7 @@ namespace Android.Host
             }
             catch (Exception ex)
             {
-                Os.Show("CRASH " + ex);
+                Os.Crash(ex);
             }
         });
 

@@ -77,8 +77,18 @@ namespace Android.Host
             while (queue.TryTake(out action, idleMillis) || (Volatile.Read(ref dueSoon) > 0 && queue.TryTake(out action, 5500)))
             {
                 try { action(); }
-                catch (Exception ex) { Show("CRASH " + ex); }
+                catch (Exception ex) { Crash(ex); }
             }
+        }
+
+        /// <summary>
+        /// An exception that nothing caught on the main thread: the default uncaught-exception
+        /// handler gets it, then it shows.
+        /// </summary>
+        public static void Crash(Exception ex)
+        {
+            Java.Lang.Thread.DefaultUncaughtExceptionHandler?.UncaughtException(Java.Lang.Thread.CurrentThread(), ex as Java.Lang.Throwable ?? new Java.Lang.Throwable(ex.ToString()));
+            Show("CRASH " + ex);
         }
 
         class MainContext : SynchronizationContext

@@ -95,6 +95,7 @@ namespace Android.OS
         {
             public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.UpsideDownCake;
             public static string Sdk => ((int)SdkInt).ToString();
+            public static string Release => "14";
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the Android platform: Java.Interop, the JNI surface of generated bindings over a small
 // managed "Java side": references are handles in a table, classes keep their static fields, and
-// calls into Java code that isn't there go to a managed peer's marshal delegate or are shown.
+// calls into Java go to a managed peer's marshal delegate, to the Java code a library on the class
+// path holds (JniType.Code), or, where neither is, are shown.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,6 +57,8 @@ namespace Java.Interop
     public static class JavaVm
     {
         static readonly Dictionary<IntPtr, object> refs = new Dictionary<IntPtr, object>();
+        // The Java code's instance behind a managed peer, by the peer's handle.
+        static readonly Dictionary<IntPtr, object> instances = new Dictionary<IntPtr, object>();
         static long next = 0x1000;
 
         public static IntPtr NewRef(object target)
@@ -97,16 +100,20 @@ namespace Java.Interop
         }
 
         // Java calling a method of the object behind handle. A managed peer that overrides the
-        // registered method answers through its marshal delegate; otherwise it is Java code that
-        // isn't here, and the call is shown.
+        // registered method answers through its marshal delegate; otherwise its Java code runs, or,
+        // where it isn't here, the call is shown.
         public static object CallMethod(IntPtr handle, string name, string signature, params IntPtr[] args)
         {
             var peer = Target(handle) as Java.Lang.Object;
             var marshal = peer == null ? null : FindMarshal(peer.GetType(), name, signature);
             if (marshal == null)
             {
-                Show(peer?.JniPeerMembers.JniPeerTypeName ?? Target(handle)?.ToString() ?? "null", name, signature, args);
-                return null;
+                if (peer == null || !Run(peer.JniPeerMembers.JniPeerType, peer, name, signature, args, out var result))
+                {
+                    Show(peer?.JniPeerMembers.JniPeerTypeName ?? Target(handle)?.ToString() ?? "null", name, signature, args);
+                    return null;
+                }
+                return result;
             }
             var call = new object[] { JNIEnv.Handle, handle }.Concat(args.Cast<object>()).ToArray();
             return marshal.DynamicInvoke(call);
@@ -135,6 +142,50 @@ namespace Java.Interop
                 }
             }
             return null;
+        }
+
+        // Runs the Java code of a method (of a class, or of self's Java instance) or, with name
+        // "<init>", of a constructor; answers false where no library holds that code.
+        internal static bool Run(JniType type, Java.Lang.Object self, string name, string signature, IntPtr[] args, out object result)
+        {
+            result = null;
+            object instance = null;
+            if (type.Code == null || self != null && !TryInstance(self.Handle, out instance))
+            {
+                return false;
+            }
+            var values = args.Select(a => Target(a) is Java.Lang.Boxed<Java.Lang.Throwable> t ? t.Value : Target(a)).ToArray();
+            const BindingFlags unwrapped = BindingFlags.DoNotWrapExceptions | BindingFlags.Public;
+            if (name == "<init>")
+            {
+                result = Activator.CreateInstance(type.Code, unwrapped | BindingFlags.Instance, null, values, null);
+                return true;
+            }
+            var method = type.Code.GetMethods(BindingFlags.Public | (self == null ? BindingFlags.Static : BindingFlags.Instance))
+                .FirstOrDefault(m => m.Name == char.ToUpperInvariant(name[0]) + name.Substring(1) && m.GetParameters().Length == values.Length);
+            result = method?.Invoke(instance, unwrapped, null, values, null);
+            return method != null;
+        }
+
+        static bool TryInstance(IntPtr handle, out object instance)
+        {
+            lock (refs)
+            {
+                return instances.TryGetValue(handle, out instance);
+            }
+        }
+
+        internal static IntPtr NewInstance(JniType type, IntPtr[] args)
+        {
+            var handle = NewRef(type);
+            if (Run(type, null, "<init>", null, args, out var instance))
+            {
+                lock (refs)
+                {
+                    instances[handle] = instance;
+                }
+            }
+            return handle;
         }
 
         internal static unsafe IntPtr[] Args(string signature, JniArgumentValue* args)
@@ -179,13 +230,33 @@ namespace Java.Interop
     {
         static readonly Dictionary<string, JniType> classes = new Dictionary<string, JniType>();
 
+        readonly Lazy<Type> code;
+
         JniType(string name)
         {
             Name = name;
             PeerReference = new JniObjectReference(JavaVm.NewRef(this), JniObjectReferenceType.Global);
+            code = new Lazy<Type>(() => FindCode(name));
         }
 
         public string Name { get; }
+
+        // The class's Java code, where a library on the class path holds it (as a binding library
+        // carries its jar): a .NET type named as the Java class, in an assembly named as its package.
+        internal Type Code => code.Value;
+
+        static Type FindCode(string name)
+        {
+            var slash = name.LastIndexOf('/');
+            try
+            {
+                return slash < 0 ? null : Assembly.Load(name.Substring(0, slash).Replace('/', '.')).GetType(name.Replace('/', '.').Replace('$', '+'));
+            }
+            catch (System.IO.IOException)
+            {
+                return null;
+            }
+        }
         public JniObjectReference PeerReference { get; }
         internal Type ManagedType { get; set; }
         internal Dictionary<string, IntPtr> StaticFields { get; } = new Dictionary<string, IntPtr>();
@@ -257,23 +328,28 @@ namespace Java.Interop
         {
         }
 
-        // A new Java instance of the class (or of the Java wrapper of a managed subclass).
+        // A new Java instance of the class (or of the Java wrapper of a managed subclass); the Java
+        // constructor runs where the class's code is here.
         public unsafe JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters)
         {
-            return new JniObjectReference(JavaVm.NewRef(members.JniPeerType), JniObjectReferenceType.Local);
+            return new JniObjectReference(JavaVm.NewInstance(members.JniPeerType, JavaVm.Args(constructorSignature, parameters)), JniObjectReferenceType.Local);
         }
 
-        // Binds the new instance to its managed peer; the Java constructor has no code here.
+        // Binds the new instance to its managed peer.
         public unsafe void FinishCreateInstance(string constructorSignature, Java.Lang.Object self, JniArgumentValue* parameters)
         {
             JavaVm.Bind(self.Handle, self);
         }
 
-        // A call from managed code reaches the Java class's own method, which isn't here.
+        // A call from managed code reaches the Java class's own method (not a managed override).
         public unsafe void InvokeVirtualVoidMethod(string encodedMember, Java.Lang.Object self, JniArgumentValue* parameters)
         {
             var (name, signature) = JniPeerMembers.Split(encodedMember);
-            JavaVm.Show(members.JniPeerTypeName, name, signature, JavaVm.Args(signature, parameters));
+            var args = JavaVm.Args(signature, parameters);
+            if (!JavaVm.Run(members.JniPeerType, self, name, signature, args, out _))
+            {
+                JavaVm.Show(members.JniPeerTypeName, name, signature, args);
+            }
         }
     }
 
@@ -283,16 +359,19 @@ namespace Java.Interop
         {
         }
 
-        public unsafe void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters)
+        public unsafe void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters) => Invoke(encodedMember, parameters);
+
+        public unsafe bool InvokeBooleanMethod(string encodedMember, JniArgumentValue* parameters) => Invoke(encodedMember, parameters) is true;
+
+        unsafe object Invoke(string encodedMember, JniArgumentValue* parameters)
         {
             var (name, signature) = JniPeerMembers.Split(encodedMember);
-            JavaVm.Show(members.JniPeerTypeName, name, signature, JavaVm.Args(signature, parameters));
-        }
-
-        public unsafe bool InvokeBooleanMethod(string encodedMember, JniArgumentValue* parameters)
-        {
-            InvokeVoidMethod(encodedMember, parameters);
-            return false;
+            var args = JavaVm.Args(signature, parameters);
+            if (!JavaVm.Run(members.JniPeerType, null, name, signature, args, out var result))
+            {
+                JavaVm.Show(members.JniPeerTypeName, name, signature, args);
+            }
+            return result;
         }
     }
 

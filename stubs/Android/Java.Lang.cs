@@ -267,7 +267,7 @@ namespace Java.Lang
         public void Run() => handler();
     }
 
-    // The Java view of a thread; Java code (here: none) calls its handler for uncaught exceptions.
+    // The Java view of a thread.
     [Register("java/lang/Thread", DoNotGenerateAcw = true)]
     public class Thread : Object
     {
@@ -289,6 +289,9 @@ namespace Java.Lang
         }
 
         public static Thread CurrentThread() => current ??= new Thread { Name = System.Threading.Thread.CurrentThread.Name };
+
+        // Gets each exception that nothing caught (Android.Host.Os.Crash).
+        public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
 
         public string Name { get; set; }
 

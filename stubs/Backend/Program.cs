@@ -57,6 +57,14 @@ app.MapGet("/offline/package.zip", () =>
     return Results.Bytes(zip.ToArray(), "application/zip");
 });
 
+// Crash traces that 001_Com's trace library sends (its G.URL), each shown on the console.
+app.MapPost("/trace", async (HttpRequest request) =>
+{
+    var form = await request.ReadFormAsync();
+    Console.WriteLine($"trace from {form["package_name"]} {form["package_version"]} ({form["phone_model"]}, Android {form["android_version"]}): {form["stacktrace"]}");
+    return Results.Ok();
+});
+
 // The web site the app loads, with assets/app.config.json ({appVersion}).
 app.UseDefaultFiles(new DefaultFilesOptions { FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(Path.Combine(root, "site")) });
 app.UseStaticFiles(new StaticFileOptions { FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(Path.Combine(root, "site")) });

@@ -1,5 +1,10 @@
 // 001_Com: the binding library's members reach Java through the stand-in's JNI.
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Android.Host;
 using Com.Nullwire.Trace;
 using Java.Interop;
 using Xunit;
@@ -30,6 +35,41 @@ namespace JalnoTec.Tests
             JavaVm.CallMethod(handler.Handle, "uncaughtException", "(Ljava/lang/Thread;Ljava/lang/Throwable;)V",
                 IntPtr.Zero, JavaVm.NewRef(error));
             Assert.Same(error, handler.Caught);
+        }
+
+        // A crash on the phone is saved; the next register finds it, posts it to G.URL and removes it.
+        [Fact]
+        public void An_uncaught_exception_is_saved_and_the_next_register_sends_it()
+        {
+            using var phone = new Phone();
+            var context = Android.App.Application.Context;
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/trace/";
+            port.Stop();
+            using var server = new HttpListener { Prefixes = { url } };
+            server.Start();
+            var received = Task.Run(async () =>
+            {
+                var request = await server.GetContextAsync();
+                var body = await new StreamReader(request.Request.InputStream).ReadToEndAsync();
+                request.Response.Close();
+                return WebUtility.UrlDecode(body);
+            });
+            try
+            {
+                Assert.False(ExceptionHandler.Register(context));
+                phone.Do(() => Os.Post(() => throw new Java.Lang.RuntimeException("Pill box crash")));
+
+                ExceptionHandler.Register(context, url);
+                Assert.Contains("package_name=com.jalnotec.droid", received.Result);
+                Assert.Contains("stacktrace=Java.Lang.RuntimeException: Pill box crash", received.Result);
+                Assert.False(ExceptionHandler.Register(context));
+            }
+            finally
+            {
+                Java.Lang.Thread.DefaultUncaughtExceptionHandler = null;
+            }
         }
     }
 }
