@@ -108,7 +108,7 @@ namespace Java.Interop
             var marshal = peer == null ? null : FindMarshal(peer.GetType(), name, signature);
             if (marshal == null)
             {
-                if (peer == null || !Run(peer.JniPeerMembers.JniPeerType, peer, name, signature, args, out var result))
+                if (peer == null || !Run(peer.JniPeerMembers.JniPeerType, peer, name, args, out var result))
                 {
                     Show(peer?.JniPeerMembers.JniPeerTypeName ?? Target(handle)?.ToString() ?? "null", name, signature, args);
                     return null;
@@ -146,7 +146,7 @@ namespace Java.Interop
 
         // Runs the Java code of a method (of a class, or of self's Java instance) or, with name
         // "<init>", of a constructor; answers false where no library holds that code.
-        internal static bool Run(JniType type, Java.Lang.Object self, string name, string signature, IntPtr[] args, out object result)
+        internal static bool Run(JniType type, Java.Lang.Object self, string name, IntPtr[] args, out object result)
         {
             result = null;
             object instance = null;
@@ -178,7 +178,7 @@ namespace Java.Interop
         internal static IntPtr NewInstance(JniType type, IntPtr[] args)
         {
             var handle = NewRef(type);
-            if (Run(type, null, "<init>", null, args, out var instance))
+            if (Run(type, null, "<init>", args, out var instance))
             {
                 lock (refs)
                 {
@@ -240,6 +240,9 @@ namespace Java.Interop
         }
 
         public string Name { get; }
+        public JniObjectReference PeerReference { get; }
+        internal Type ManagedType { get; set; }
+        internal Dictionary<string, IntPtr> StaticFields { get; } = new Dictionary<string, IntPtr>();
 
         // The class's Java code, where a library on the class path holds it (as a binding library
         // carries its jar): a .NET type named as the Java class, in an assembly named as its package.
@@ -257,9 +260,6 @@ namespace Java.Interop
                 return null;
             }
         }
-        public JniObjectReference PeerReference { get; }
-        internal Type ManagedType { get; set; }
-        internal Dictionary<string, IntPtr> StaticFields { get; } = new Dictionary<string, IntPtr>();
 
         public static JniType Get(string name)
         {
@@ -346,7 +346,7 @@ namespace Java.Interop
         {
             var (name, signature) = JniPeerMembers.Split(encodedMember);
             var args = JavaVm.Args(signature, parameters);
-            if (!JavaVm.Run(members.JniPeerType, self, name, signature, args, out _))
+            if (!JavaVm.Run(members.JniPeerType, self, name, args, out _))
             {
                 JavaVm.Show(members.JniPeerTypeName, name, signature, args);
             }
@@ -367,7 +367,7 @@ namespace Java.Interop
         {
             var (name, signature) = JniPeerMembers.Split(encodedMember);
             var args = JavaVm.Args(signature, parameters);
-            if (!JavaVm.Run(members.JniPeerType, null, name, signature, args, out var result))
+            if (!JavaVm.Run(members.JniPeerType, null, name, args, out var result))
             {
                 JavaVm.Show(members.JniPeerTypeName, name, signature, args);
             }
