@@ -196,7 +196,7 @@ namespace Android.Host
                     }
                     if (call.IsFaulted)
                     {
-                        Os.Show("CRASH " + (call.Exception.InnerException?.InnerException ?? call.Exception.InnerException));
+                        Os.Crash(call.Exception.InnerException?.InnerException ?? call.Exception.InnerException);
                         return null;
                     }
                     return call.Result is bool b ? (b ? "true" : "false") : call.Result?.ToString();

@@ -143,7 +143,7 @@ namespace Android.OS
                 }
                 catch (Exception ex)
                 {
-                    Os.Show("CRASH " + ex);
+                    Os.Crash(ex);
                 }
             });
             return this;

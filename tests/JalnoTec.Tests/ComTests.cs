@@ -49,12 +49,12 @@ namespace JalnoTec.Tests
             port.Stop();
             using var server = new HttpListener { Prefixes = { url } };
             server.Start();
-            var received = Task.Run(async () =>
+            string sent = null;
+            Task.Run(() =>
             {
-                var request = await server.GetContextAsync();
-                var body = await new StreamReader(request.Request.InputStream).ReadToEndAsync();
+                var request = server.GetContext();
+                sent = WebUtility.UrlDecode(new StreamReader(request.Request.InputStream).ReadToEnd());
                 request.Response.Close();
-                return WebUtility.UrlDecode(body);
             });
             try
             {
@@ -62,8 +62,8 @@ namespace JalnoTec.Tests
                 phone.Do(() => Os.Post(() => throw new Java.Lang.RuntimeException("Pill box crash")));
 
                 ExceptionHandler.Register(context, url);
-                Assert.Contains("package_name=com.jalnotec.droid", received.Result);
-                Assert.Contains("stacktrace=Java.Lang.RuntimeException: Pill box crash", received.Result);
+                Assert.Contains("package_name=com.jalnotec.droid", sent);
+                Assert.Contains("stacktrace=Java.Lang.RuntimeException: Pill box crash", sent);
                 Assert.False(ExceptionHandler.Register(context));
             }
             finally

@@ -95,7 +95,7 @@ namespace JalnoTec.Tests
             {
                 Assert.Contains("WebView loads " + Local + "?mode=offline&", phone.Shown);
                 Assert.Contains("JalnoTec (offline)", Get(Local + "index.html"));
-                Assert.Equal(HttpStatusCode.NotFound, Client.GetAsync(Local + "missing.png").Result.StatusCode);
+                Assert.Equal(HttpStatusCode.NotFound, Client.Send(new HttpRequestMessage(HttpMethod.Get, Local + "missing.png")).StatusCode);
                 Assert.Contains("\"callback\":\"GetOfflineStatus\",\"data\":true", phone.Action("GetOfflineStatus"));
             }
             using (var phone = new Phone(online: false))
