@@ -82,7 +82,7 @@ namespace Android.Host
         }
 
         /// <summary>
-        /// An exception that nothing caught on the main thread: the default uncaught-exception
+        /// An exception that nothing caught (main queue, AsyncTask, page script): the default uncaught-exception
         /// handler gets it, then it shows.
         /// </summary>
         public static void Crash(Exception ex)
