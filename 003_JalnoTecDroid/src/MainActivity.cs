@@ -189,6 +189,7 @@ namespace JalnoTec.Droid
             NetworkStatusBroadcastReceiver receiver = new NetworkStatusBroadcastReceiver();
             receiver.ConnectionStatusChanged += OnNetworkStatusChanged;
             Android.App.Application.Context.RegisterReceiver(receiver, new IntentFilter(Android.Net.ConnectivityManager.ConnectivityAction));
+            networkStatusReceiver = receiver;
 
             // Retrieve payload from the invoking Intent.
             this.HandleReceiveNotification(Intent);
@@ -1097,6 +1098,10 @@ namespace JalnoTec.Droid
                                 mIsCameraOpen = false;
                             }
                         }
+                        else
+                        {
+                            mIsCameraOpen = false;
+                        }
                         return;
                     }
 
@@ -1424,6 +1429,7 @@ namespace JalnoTec.Droid
 
         protected override void OnDestroy()
         {
+            Android.App.Application.Context.UnregisterReceiver(networkStatusReceiver);
             base.OnDestroy();
         }
 
@@ -1959,6 +1965,7 @@ namespace JalnoTec.Droid
         public Android.Content.Intent cameraIntent;
         
         private bool mIsCameraOpen;
+        private NetworkStatusBroadcastReceiver networkStatusReceiver;
 
         public bool IsOpenMessageFromLockScreen = false;
 

@@ -383,6 +383,10 @@ namespace Android.App
         }
 
         public string Description { get; set; }
+
+        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes)
+        {
+        }
     }
 
     public class NotificationManager : Java.Lang.Object

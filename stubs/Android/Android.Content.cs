@@ -56,6 +56,8 @@ namespace Android.Content
             return null;
         }
 
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Device.Receivers.RemoveAll(r => r.Receiver == receiver);
+
         public virtual Context CreateConfigurationContext(Configuration overrideConfiguration) => this;
 
         public virtual Context CreateDisplayContext(Display display) => this;

@@ -337,7 +337,8 @@ namespace Android.Host
             if (pending != null)
             {
                 Os.Show(text == null ? "Barcode scanner closed" : "Barcode scanner reads " + text);
-                pending.TrySetResult(text == null ? null : new ZXing.Result(text, null, null, ZXing.BarcodeFormat.QR_CODE));
+                // On a worker that the main queue waits for, like a permission answer.
+                Os.Background(() => pending.TrySetResult(text == null ? null : new ZXing.Result(text, null, null, ZXing.BarcodeFormat.QR_CODE)));
             }
         }
 
@@ -723,7 +724,7 @@ namespace Android.Host
 
         internal static Task<ZXing.Result> OpenScanner(string text)
         {
-            scanner = new TaskCompletionSource<ZXing.Result>(TaskCreationOptions.RunContinuationsAsynchronously);
+            scanner = new TaskCompletionSource<ZXing.Result>();
             Os.Show("Barcode scanner opens: " + text);
             return scanner.Task;
         }

@@ -167,14 +167,10 @@ namespace Android.Host
         // [JavascriptInterface] [Export(exportName)] runs on a background thread, as on Android's
         // JavaBridge thread, and the script waits for it. Should it wait on the main thread in turn,
         // the main queue runs meanwhile. Returns its result as the script sees it (null: undefined).
+        // The page is the current WebView's: it sees only the interfaces that WebView has.
         public static string Js(string exportName, string arg)
         {
-            WebView[] webViews;
-            lock (WebView.All)
-            {
-                webViews = WebView.All.AsEnumerable().Reverse().ToArray();
-            }
-            foreach (var web in webViews)
+            foreach (var web in new[] { Current() }.Where(w => w != null))
             {
                 foreach (var target in web.Interfaces.Values)
                 {

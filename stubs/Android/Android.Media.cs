@@ -106,4 +106,8 @@ namespace Android.Media
             }
         }
     }
+
+    public sealed class AudioAttributes : Java.Lang.Object
+    {
+    }
 }

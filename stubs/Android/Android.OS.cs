@@ -118,6 +118,13 @@ namespace Android.OS
 
     public abstract class AsyncTask : Java.Lang.Object
     {
+        public static Java.Util.Concurrent.IExecutor ThreadPoolExecutor { get; } = new WorkerExecutor();
+
+        sealed class WorkerExecutor : Java.Lang.Object, Java.Util.Concurrent.IExecutor
+        {
+            public void Execute(Java.Lang.IRunnable command) => Os.Background(command.Run);
+        }
+
         protected virtual void OnPostExecute(Java.Lang.Object result)
         {
         }

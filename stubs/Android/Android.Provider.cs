@@ -24,6 +24,11 @@ namespace Android.Provider
         }
     }
 
+    public static class BaseColumns
+    {
+        public const string Id = "_id";
+    }
+
     public static class MediaStore
     {
         public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";

@@ -216,6 +216,12 @@ namespace Android.Views
         public void SetOnClickListener(IOnClickListener l) => clickListener = l;
         public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
 
+        public bool Post(Action action)
+        {
+            Os.Post(action);
+            return true;
+        }
+
         public bool PerformClick()
         {
             clickListener?.OnClick(this);

@@ -71,6 +71,8 @@ namespace Android.Webkit
 
         public void AddJavascriptInterface(Java.Lang.Object obj, string name) => Interfaces[name] = obj;
 
+        public void RemoveJavascriptInterface(string name) => Interfaces.Remove(name);
+
         public void LoadUrl(string url)
         {
             if (url.StartsWith("javascript:"))

@@ -22,6 +22,14 @@ namespace Java.Interop
         public string Name { get; }
     }
 
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
+    public sealed class ExportFieldAttribute : Attribute
+    {
+        public ExportFieldAttribute(string name)
+        {
+        }
+    }
+
     public enum JniObjectReferenceType
     {
         Invalid = 0,

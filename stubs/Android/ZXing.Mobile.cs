@@ -45,7 +45,11 @@ namespace ZXing.Net.Mobile.Android
         {
             if (requestCode == RequestCode)
             {
-                pending?.TrySetResult(grantResults.All(g => g == Permission.Granted));
+                // Answered on a worker that the main queue waits for, so what the awaiting code
+                // posts is pumped with this answer.
+                var request = pending;
+                var granted = grantResults.All(g => g == Permission.Granted);
+                Os.Background(() => request?.TrySetResult(granted));
             }
         }
     }

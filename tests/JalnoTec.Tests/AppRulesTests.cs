@@ -1,5 +1,5 @@
-// Rules of the app's own helpers that need no running app: colours, push payloads, wheel item
-// texts, the page's object text and XML unescaping.
+// Rules of the app's own helpers that need no running app: colours (white and black too), push
+// payloads, wheel item texts, the page's object text and XML unescaping.
 using JalnoTec.Droid.Controls;
 using JalnoTec.Droid.Kankan.Wheel.Widget.Adapters;
 using JalnoTec.Droid.Utils;
@@ -16,6 +16,7 @@ namespace JalnoTec.Tests
             Assert.Equal(unchecked((int)0xFFCC0000), ColorUtil.Darken(unchecked((int)0xFFFF0000), 10));
             Assert.Equal(unchecked((int)0xFFFF3333), ColorUtil.lighten(unchecked((int)0xFFFF0000), 10));
             Assert.Equal(unchecked((int)0xFFFFFFFF), ColorUtil.lighten(unchecked((int)0xFFFF0000), 100));
+            Assert.Equal(unchecked((int)0xFFE0E0E0), ColorUtil.Darken(unchecked((int)0xFFFFFFFF), 12));
         }
 
         [Fact]
@@ -26,6 +27,7 @@ namespace JalnoTec.Tests
                 (full.ID, full.type, full.Ticker, full.Line1, full.Line2, full.InboxMessageID));
             Assert.Equal("-1", PushMessage.GenerateFromPayload("7||||||TakeMyMed||||||t||||||a||||||b").InboxMessageID);
             Assert.Null(PushMessage.GenerateFromPayload("7||||||Unknown||||||t||||||a||||||b"));
+            Assert.Null(PushMessage.GenerateFromPayload("7||||||NewInboxMessage||||||t"));
         }
 
         [Fact]
@@ -45,6 +47,7 @@ namespace JalnoTec.Tests
         {
             var text = Utilities.ConvertObjectToString(new { kind = "x", count = 3, items = new object[] { new { b = "y" }, new { b = "z" } }, none = (string)null });
             Assert.Equal("{'kind': 'x','count': 3,'items': [{'b': 'y'},{'b': 'z'}],'none': null}", text);
+            Assert.Equal("{'names': ['a','b'],'on': true,'size': 5}", Utilities.ConvertObjectToString(new { names = new[] { "a", "b" }, on = true, size = 5L }));
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace JalnoTec.Tests
             using (var phone = new Phone())
             {
                 phone.Action("WebViewReady");
+                Assert.Equal("", phone.Action("TakeScriptPhoto", "token", ""));
                 Assert.Contains("allow CAMERA?", phone.Action("TakeScriptPhoto", "token", "7"));
                 Assert.Contains("allow READ_MEDIA_IMAGES?", phone.Do(() => Device.Permit("CAMERA", true)));
                 var camera = phone.Do(() => Device.Permit("READ_MEDIA_IMAGES", true));

@@ -1,6 +1,7 @@
 // Tests of the core library's SQLite store and region, and the xunit collection of tests that share Core's static settings.
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using JalnoTec.Core.Models;
@@ -67,6 +68,26 @@ namespace JalnoTec.Tests
             Assert.Null(await db.GetStoreByKeyAndGroupAsync("keepMeLogin", "delete"));
             Assert.NotNull(await db.GetStoreByKeyAndGroupAsync("initApp", "delete"));
             Assert.NotNull(await db.GetStoreByKeyAndGroupAsync("keepMeLogin", "delete-other"));
+        }
+
+        // A package that lists only its files (no folder entries) unzips with its folders.
+        [Fact]
+        public void The_offline_package_unzips_files_whose_folders_have_no_entry()
+        {
+            var dir = Path.GetDirectoryName(AppConfiguration.OfflineMode.DbFolder);
+            AppConfiguration.OfflineMode.Package = Path.Combine(dir, "package");
+            AppConfiguration.OfflineMode.WebFolder = Path.Combine(dir, "web");
+            OfflinePackage.Version = "3";
+            Directory.CreateDirectory(AppConfiguration.OfflineMode.Package);
+            using (var zip = ZipFile.Open(Path.Combine(AppConfiguration.OfflineMode.Package, "3"), ZipArchiveMode.Create))
+            using (var entry = new StreamWriter(zip.CreateEntry("css/site.css").Open()))
+            {
+                entry.Write("body{}");
+            }
+
+            new OfflinePackage().UnzipFile();
+            Assert.Equal("body{}", File.ReadAllText(Path.Combine(AppConfiguration.OfflineMode.WebFolder, "css", "site.css")));
+            OfflinePackage.Version = null;
         }
 
         [Fact]

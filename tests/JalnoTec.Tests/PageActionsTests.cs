@@ -214,6 +214,19 @@ namespace JalnoTec.Tests
             }
         }
 
+        // A link to an outside site loads without the app's bridge; the app's own pages have it.
+        [Fact]
+        public void An_outside_page_cannot_call_the_app()
+        {
+            using (var phone = Ready())
+            {
+                phone.Do(() => Screen.Navigate("https://www.example.org/"));
+                Assert.Contains("pushCustomAction is not a function", phone.Action("WebViewReload"));
+                phone.Do(() => Screen.Navigate(Phone.Backend + "/home"));
+                Assert.Contains("WebView reloads", phone.Action("WebViewReload"));
+            }
+        }
+
         [Fact]
         public void Keyboard_coming_and_going_is_told_to_the_page()
         {

@@ -67,8 +67,8 @@ namespace JalnoTec.Tests
             }
         }
 
-        // New alarms get count + 1; a known responseId (any case) is replaced in place; a deleted one
-        // is cancelled and the rest renumbered.
+        // New alarms get count + 1; a known responseId (any case) is replaced in place, keeping its id;
+        // a deleted one is cancelled and the rest renumbered.
         [Fact]
         public void Alarms_are_kept_by_response_id()
         {
@@ -81,6 +81,8 @@ namespace JalnoTec.Tests
                 Assert.Matches("\"responseId\":\"r1\".*\"id\":1}.*\"responseId\":\"R2\".*\"id\":2}.*\"responseId\":\"R3\".*\"id\":3}", all);
                 Assert.Equal(new[] { AlarmSet(at.AddMinutes(1), 2), AlarmSet(at.AddMinutes(2), 1), AlarmSet(at.AddMinutes(3), 3) }
                     .Select(a => a.Substring(11)), Device.Alarms());
+                phone.Action("saveSleepDiaryNotification", "[" + Alarm("R2", at.AddMinutes(4)) + "]");
+                Assert.Contains(AlarmSet(at.AddMinutes(4), 2).Substring(11), Device.Alarms());
 
                 var shown = phone.Action("deleteSleepDiaryNotification", "R1");
                 Assert.Contains("Alarm cancelled: service SleepDiaryAlarmService #1", shown);

@@ -87,6 +87,16 @@ namespace JalnoTec.Tests
             }
         }
 
+        // 230 dp is over 27.5 % of a phone's 1080 pixels, so the side menu takes 180 dp.
+        [Fact]
+        public void The_side_menu_takes_the_medium_width_on_a_phone()
+        {
+            using (var phone = new Phone())
+            {
+                Assert.Equal((int)(180 * Screen.Density), ((MainActivity)Device.Current).layoutScreen.GetSideMenuWidth());
+            }
+        }
+
         [Fact]
         public void A_screen_under_240_pixels_wide_is_not_supported()
         {

@@ -120,6 +120,19 @@ namespace JalnoTec.Tests
             }
         }
 
+        // Every n days without a start date counts from now, and the reminders after it are set too.
+        [Fact]
+        public void Every_n_days_without_a_start_date_is_set()
+        {
+            using (var phone = Start())
+            {
+                Save(phone, DateTime.Now.AddHours(1), ",\"repeat\":4,\"day\":3");
+                Save(phone, DateTime.Now.AddHours(2));
+                Assert.NotNull(Alarm(5));
+                Assert.NotNull(Alarm(6));
+            }
+        }
+
         // privacy off: the meds as lines; sound only with the setting on and the ringer normal.
         [Theory]
         [InlineData("false", "true", RingerMode.Normal, " | Your medication doses | Aspirin | Vitamin D (sound")]

@@ -1,6 +1,7 @@
 // Tests of the core library's utilities: the SOAP parameters answer and external sign-out.
 using System.Threading.Tasks;
 using JalnoTec.Core.Constants;
+using JalnoTec.Core.Supports;
 using JalnoTec.Core.Utils;
 using Xunit;
 
@@ -32,6 +33,12 @@ namespace JalnoTec.Tests
         public void Answers_that_are_not_soap_are_refused(string xml, string result)
         {
             Assert.Equal(result, XMLUtilities.InitWithXMLString(xml));
+        }
+
+        [Fact]
+        public void A_parameter_named_twice_keeps_its_last_value()
+        {
+            Assert.Equal("2", HttpSupport.GetParamFromUrl("http://127.0.0.1/?a=1&a=2")["a"]);
         }
 
         [Fact]

@@ -91,12 +91,12 @@ namespace JalnoTec.Core.Services
                     fileName = "index.html";
                 }
 
-                // A path with no extension, such as a client-side route, falls back to index.html
-                // below.
+                // A path with no extension that isn't a file, such as a client-side route, falls
+                // back to index.html below.
                 var extension = System.IO.Path.GetExtension(fileName);
 
                 // check not a directory
-                if (!System.IO.File.Exists(OfflineMode.WebFolder)
+                if (!System.IO.File.Exists(System.IO.Path.Combine(OfflineMode.WebFolder, fileName))
                     && string.IsNullOrEmpty(extension))
                 {
                     fileName = "index.html";

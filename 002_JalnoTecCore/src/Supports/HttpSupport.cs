@@ -30,11 +30,11 @@ namespace JalnoTec.Core.Supports
                 if (string.IsNullOrEmpty(item))
                     continue;
 
-                string[] itemArr = item.Split(new char[] { '=' });
+                string[] itemArr = item.Split(new char[] { '=' }, 2);
 
                 if (itemArr.Length >= 2)
                 {
-                    dic.Add(itemArr[0], itemArr[1]);
+                    dic[itemArr[0]] = itemArr[1];
                 }
             }
 

@@ -44,6 +44,7 @@ namespace JalnoTec.Core.Supports
                             };
                             backgroundWorker.RunWorkerAsync();
                         }
+                        client.Dispose();
                     };
                     client.DownloadFileAsync(url, Path.Combine(AppConfiguration.OfflineMode.Package, Version));
                 }

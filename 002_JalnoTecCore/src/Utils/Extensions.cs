@@ -35,7 +35,9 @@ namespace JalnoTec.Core.Utils
             }
 
             DirectoryInfo di = Directory.CreateDirectory(destinationDirectoryName);
-            string destinationDirectoryFullPath = di.FullName;
+            // Ends with a separator, so a sibling folder whose name starts with this one's name
+            // doesn't pass the check below.
+            string destinationDirectoryFullPath = Path.TrimEndingDirectorySeparator(di.FullName) + Path.DirectorySeparatorChar;
 
             foreach (ZipArchiveEntry file in archive.Entries)
             {
@@ -51,6 +53,8 @@ namespace JalnoTec.Core.Utils
                     Directory.CreateDirectory(Path.GetDirectoryName(completeFileName));
                     continue;
                 }
+                // An archive may hold a file without an entry for its folder.
+                Directory.CreateDirectory(Path.GetDirectoryName(completeFileName));
                 file.ExtractToFile(completeFileName, true);
             }
         }

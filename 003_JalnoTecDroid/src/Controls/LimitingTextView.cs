@@ -60,7 +60,7 @@ namespace JalnoTec.Droid.Controls
 
                 if (GetUseEllipsis())
                 {
-                    workingText = workingText.Substring(0, workingText.Length - 5);
+                    workingText = workingText.Substring(0, System.Math.Max(0, workingText.Length - 5));
                     workingText = workingText.Trim();
                     workingText += "...";
                 }

@@ -14,6 +14,13 @@ namespace JalnoTec.Droid.Controls
 
         public static readonly ParcelableCustom CREATOR = new ParcelableCustom();
 
+        // Java finds the creator through the CREATOR field that this exports.
+        [Java.Interop.ExportField("CREATOR")]
+        public static ParcelableCustom InitializeCreator()
+        {
+            return CREATOR;
+        }
+
 		public string mCurrentPhotoPath { get; set; }
 
 		public string mPhotoAuthenticationToken { get; set; }

@@ -20,8 +20,8 @@ namespace JalnoTec.Droid.Controls
 
 		/// <summary>
 		/// The payload fields are separated by six pipe characters: ID, type name, ticker, line 1,
-		/// line 2 and an optional inbox ID. Returns null for a null payload or a type name that
-		/// PushMessageType does not define.
+		/// line 2 and an optional inbox ID. Returns null for a null payload, a type name that
+		/// PushMessageType does not define, or fewer than five fields.
 		/// </summary>
 		public static PushMessage GenerateFromPayload(string pPayload)
 		{
@@ -53,6 +53,9 @@ namespace JalnoTec.Droid.Controls
                 Log.Info("Exception", e.Message);
                 return null;
             } catch (ArgumentException e) {
+                Log.Info("Exception", e.Message);
+                return null;
+            } catch (IndexOutOfRangeException e) {
                 Log.Info("Exception", e.Message);
                 return null;
             }

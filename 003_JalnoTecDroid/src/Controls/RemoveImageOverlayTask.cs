@@ -43,7 +43,7 @@ namespace JalnoTec.Droid.Controls
 					Java.Lang.Thread.Sleep (60);
 				}
 			}catch(Java.Lang.Exception e){
-				UpdateVisibility ();
+				imageLayout?.Post (UpdateVisibility);
 				e.PrintStackTrace ();
 			}
 			return null;

@@ -67,7 +67,7 @@ namespace JalnoTec.Droid.Renderers
             if (Utilities.IsTablet(context))
                 WrapperWebView.Settings.UseWideViewPort = true;
 
-            if ((int)Build.VERSION.SdkInt >= 19)
+            if ((int)Build.VERSION.SdkInt >= 19 && Core.Constants.Constants.BUILD_CONFIGURATION == "Debug")
                 Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
 
 

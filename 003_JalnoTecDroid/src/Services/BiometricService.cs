@@ -153,7 +153,8 @@ namespace JalnoTec.Droid.Services
                 .Build();
             // The callback is bound to the action name, so the result is reported under the
             // request that opened the prompt.
-            biometricPrompt = new AndroidX.Biometric.BiometricPrompt(mainActivity, mainActivity.MainExecutor, GetAuthenticationCallback(action));
+            // The callback waits for the app to be ready, so it runs off the UI thread.
+            biometricPrompt = new AndroidX.Biometric.BiometricPrompt(mainActivity, AsyncTask.ThreadPoolExecutor, GetAuthenticationCallback(action));
             mainActivity.RunOnUiThread(() =>
             {
                 biometricPrompt.Authenticate(biometricPromptInfo);

@@ -561,8 +561,7 @@ namespace JalnoTec.Droid.Services
                             try
                             {
                                 // The date goes through a "dd/MM/yyyy" string into a Java Date. A
-                                // .NET parse failure throws FormatException, which the
-                                // ParseException catch does not cover.
+                                // missing or unreadable date leaves it null.
                                 var _date = Convert.ToDateTime(alert.OptString(N_DAYS_START_DATE)).ToString("dd/MM/yyyy");
                                 DateFormat _dateFormat = new SimpleDateFormat("dd/MM/yyyy");
                                 date = _dateFormat.Parse(_date);
@@ -571,6 +570,10 @@ namespace JalnoTec.Droid.Services
                             catch (Java.Text.ParseException e)
                             {
                                 e.PrintStackTrace();
+                            }
+                            catch (FormatException e)
+                            {
+                                Log.Info(TAG, e.Message);
                             }
 
                             Calendar startCalendar = Calendar.Instance;

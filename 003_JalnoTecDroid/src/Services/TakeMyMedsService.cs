@@ -101,11 +101,15 @@ namespace JalnoTec.Droid.Services
                     // no effect, so this can run on every alert.
                     if ((int) Build.VERSION.SdkInt >= (int) BuildVersionCodes.O)
                     {
-                        var id = $"{GetString(Resource.String.appName)}_Alarm_ID";
+                        // A channel's sound is fixed when it is first made, and it overrides the
+                        // builder's, so with the sound setting off the silent channel is used.
+                        var id = $"{GetString(Resource.String.appName)}_Alarm_ID" + (alert == 1 ? "" : "_Silent");
                         var channelName =$"{GetString(Resource.String.appName)} Alarm Channel";
                         var importance = NotificationImportance.Default;
                         var notificationChannel = new NotificationChannel(id, channelName, importance);
                         notificationChannel.Description = $"{GetString(Resource.String.appName)} Alarm Channel";
+                        if (alert != 1)
+                            notificationChannel.SetSound(null, null);
                         notificationManager.CreateNotificationChannel(notificationChannel);
 
                         builder = new NotificationCompat.Builder(this, id)

@@ -46,9 +46,9 @@ namespace JalnoTec.Droid.Settings
 
             if (applicationClass != null)
             {
-                // Looks up getInstance with a parameter of ctx's runtime class, so the lookup
-                // succeeds only when that exact class matches the declared parameter.
-                Java.Lang.Object networkObj = InvokeMethod(applicationClass, "getInstance", new Java.Lang.Object[] { ctx }, ctx.Class);
+                // Looks up getInstance by its declared parameter type, Context, which any
+                // context subclass passes.
+                Java.Lang.Object networkObj = InvokeMethod(applicationClass, "getInstance", new Java.Lang.Object[] { ctx }, Java.Lang.Class.FromType(typeof(Context)));
                 if (networkObj != null)
                 {
                     requestQueue = GetDeclaredField(networkObj, "mRequestQueue");

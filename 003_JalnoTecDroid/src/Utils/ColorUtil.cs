@@ -54,7 +54,9 @@ namespace JalnoTec.Droid.Utils
             float s = hsv[1];
             float v = hsv[2];
             float x = (2f - s) * v;
-            float sl = s * v / ((x < 1f) ? x : 2f - x);
+            float divisor = (x < 1f) ? x : 2f - x;
+            // Black and white have no saturation (and a divisor of 0).
+            float sl = divisor == 0f ? 0f : s * v / divisor;
             if (sl > 1f)
             {
                 sl = 1f;
@@ -73,7 +75,7 @@ namespace JalnoTec.Droid.Utils
             float sl = hsl[1];
             float l = hsl[2];
             sl *= l < .5 ? l : 1 - l;
-            return new float[] { h, 2 * sl / (l + sl), l + sl };
+            return new float[] { h, l + sl == 0f ? 0f : 2 * sl / (l + sl), l + sl };
         }
     }
 }

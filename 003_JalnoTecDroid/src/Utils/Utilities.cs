@@ -55,7 +55,7 @@ namespace JalnoTec.Droid.Utils
 
         /// <summary>
         /// Builds a JSON-like string from the public instance properties, recursing into nested
-        /// objects and object arrays. Names and strings are wrapped in single quotes and nothing is
+        /// objects and arrays. Names and strings are wrapped in single quotes and nothing is
         /// escaped, so a value that holds a quote breaks the output. A null object gives the text
         /// null.
         /// </summary>
@@ -79,16 +79,15 @@ namespace JalnoTec.Droid.Utils
                 var value = pi.GetValue(obj);
                 // The switch uses the runtime type of the value, not the declared property type. A
                 // null value has no type name and falls to the default branch, which writes null.
-                var piValue = value?.GetType().Name;
+                // Every array, typed ones such as string[] too, takes the array branch.
+                var piValue = value is System.Array ? "Object[]" : value?.GetType().Name;
                 switch (piValue)
                 {
-                    // Only a true object[] matches here. Typed arrays such as string[] fall to the
-                    // default branch and are serialized through their own public properties.
                     case "Object[]":
                         {
                             xmlData += "'" + pi.Name + "': [";
                             bool first = true;
-                            foreach (var item in (value as object[]))
+                            foreach (var item in (value as System.Array))
                             {
                                 // Append comma except for the 1st iteration
                                 if (first)
@@ -99,7 +98,7 @@ namespace JalnoTec.Droid.Utils
                                 {
                                     xmlData += ",";
                                 }
-                                xmlData += ConvertObjectToString(item);
+                                xmlData += item is string ? "'" + item + "'" : ConvertObjectToString(item);
                             }
                             xmlData += "]";
                         }
@@ -114,13 +113,19 @@ namespace JalnoTec.Droid.Utils
 
                     case "Int32":
                     case "Int16":
+                    case "Int64":
                     case "Decimal":
                     case "Single":
+                    case "Double":
                     case "DateTime":
                         // Numbers and dates are written unquoted in the current culture's format.
                         // For example, a Decimal 1.5 comes out as 1,5 under a comma culture, and a
                         // DateTime comes out as bare text.
                         xmlData += "'" + pi.Name + "': " + value?.ToString() + "";
+                        break;
+
+                    case "Boolean":
+                        xmlData += "'" + pi.Name + "': " + value.ToString().ToLower();
                         break;
 
                     default:
@@ -213,9 +218,9 @@ namespace JalnoTec.Droid.Utils
                 connection.ConnectTimeout = 2000;
                 connection.ReadTimeout = 15000;
 
-                // DoOutput set to true can make HttpURLConnection switch a GET to POST on some
-                // implementations. Keep it in mind when changing the request.
-                connection.DoOutput = true;
+                // DoOutput stays false: set to true, HttpURLConnection switches a GET to POST on some
+                // implementations.
+                connection.DoOutput = false;
                 connection.DoInput = true;
 
                 InputStreamReader inputStream = new InputStreamReader(connection.InputStream);
@@ -468,8 +473,7 @@ namespace JalnoTec.Droid.Utils
 
         static int GetOrientationFromMediaStore(Context context, string imagePath)
         {
-            // This inserts a new MediaStore row for the file each time it is called, rather than
-            // looking up an existing one.
+            // The file's own MediaStore row, inserted only on the first call for the file.
             Uri imageUri = GetImageContentUri(context, imagePath);
 
             if (imageUri == null)
@@ -490,6 +494,15 @@ namespace JalnoTec.Droid.Utils
         {
             if (imagePath != null && new Java.IO.File(Uri.Parse(imagePath).Path).Exists())
             {
+                ICursor cursor = context.ContentResolver.Query(MediaStore.Images.Media.ExternalContentUri, new string[] { BaseColumns.Id },
+                    MediaStore.Images.ImageColumns.Data + "=?", new string[] { Uri.Parse(imagePath).Path }, null);
+                if (cursor != null && cursor.MoveToFirst())
+                {
+                    Uri existing = Uri.WithAppendedPath(MediaStore.Images.Media.ExternalContentUri, cursor.GetInt(0).ToString());
+                    cursor.Close();
+                    return existing;
+                }
+                cursor?.Close();
                 ContentValues contentValues = new ContentValues();
                 contentValues.Put(MediaStore.Images.ImageColumns.Data, Uri.Parse(imagePath).Path);
                 return context.ContentResolver.Insert(MediaStore.Images.Media.ExternalContentUri, contentValues);

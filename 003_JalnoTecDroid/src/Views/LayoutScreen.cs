@@ -295,10 +295,10 @@ namespace JalnoTec.Droid.Views
         {
             DisplayMetrics dm = mainActivity.Resources.DisplayMetrics;
 
-            // Uses the large width only when 230 takes at most 27.5 percent of the screen width in
-            // pixels. Example: on 1000 pixels that is 23 percent, so it returns 230 times the
-            // density.
-            if ((float)sideMenuWidthLarge / (float)dm.WidthPixels * 100 <= 27.5)
+            // Uses the large width only when 230 dp takes at most 27.5 percent of the screen width in
+            // pixels. Example: on 2000 pixels at density 2 that is 23 percent, so it returns 230
+            // times the density.
+            if ((float)sideMenuWidthLarge * dm.Density / (float)dm.WidthPixels * 100 <= 27.5)
             {
                 return (int)(sideMenuWidthLarge * dm.Density);
             }

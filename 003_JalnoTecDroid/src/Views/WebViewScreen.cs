@@ -13,6 +13,7 @@ using JalnoTec.Core.Constants;
 using JalnoTec.Core.Services;
 using JalnoTec.Core.Settings;
 using JalnoTec.Core.Utils;
+using JalnoTec.Droid.Integration;
 using JalnoTec.Droid.Renderers;
 using JalnoTec.Droid.Renderers.WebView;
 using JalnoTec.Droid.Settings;
@@ -101,6 +102,7 @@ namespace JalnoTec.Droid.Views
             // queue reaches it, rather than inline from the caller.
             mainActivity.handlerTimerChecks.PostAtTime(() =>
             {
+                mainActivity.WrapperWebView.AddJavascriptInterface(new WebsiteJSIntegration(mainActivity), "AndroidAppObject");
                 mainActivity.WrapperWebView.LoadUrl(location);
 
             }, SystemClock.UptimeMillis());

@@ -4,6 +4,7 @@ using Android.Net;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
+using JalnoTec.Core.Settings;
 using JalnoTec.Droid.Controls;
 using JalnoTec.Droid.Integration;
 using System;
@@ -37,6 +38,11 @@ namespace JalnoTec.Droid.Renderers.WebView
             }
             else if (url.StartsWith("http://") || url.StartsWith("https://"))
             {
+                // Only the app's own pages get the native bridge; an outside page loads without it.
+                if (Android.Net.Uri.Parse(AppConfiguration.RELEASE_HOST_ADDRESS).Host.Equals(request.Url.Host, StringComparison.OrdinalIgnoreCase))
+                    view.AddJavascriptInterface(new WebsiteJSIntegration(mActivity), "AndroidAppObject");
+                else
+                    view.RemoveJavascriptInterface("AndroidAppObject");
                 return false;   //allow the webview to load the url
             }
 
@@ -98,6 +104,7 @@ namespace JalnoTec.Droid.Renderers.WebView
 
                 button.Click += (sender,e) =>
                 {
+                    mActivity.WrapperWebView.AddJavascriptInterface(new WebsiteJSIntegration(mActivity), "AndroidAppObject");
                     mActivity.WrapperWebView.LoadUrl(OriginUrl);
                 };
                 
