@@ -31,7 +31,7 @@ namespace JalnoTec.Droid.Kankan.Wheel.Widget.Adapters
             if (index >= 0 && index < items.Length)
             {
                 T item = items[index];
-                if (item.GetType() == typeof(ICharSequence))
+                if (item == null || item is ICharSequence)
                 {
                     return (ICharSequence)(object)item;
                 }
