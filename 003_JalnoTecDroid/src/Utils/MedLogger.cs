@@ -37,11 +37,17 @@ namespace JalnoTec.Droid.Utils
                 {
                     //Save the file
                     Java.IO.FileOutputStream fileOutput = new Java.IO.FileOutputStream(fLog, true);
-                    //Write out the file from the buffer
-                    fileOutput.Write(System.Text.Encoding.UTF8.GetBytes(strLog));
-                    fileOutput.Flush();
-                    //Close out the input stream to close the file
-                    fileOutput.Close();
+                    try
+                    {
+                        //Write out the file from the buffer
+                        fileOutput.Write(System.Text.Encoding.UTF8.GetBytes(strLog));
+                        fileOutput.Flush();
+                    }
+                    finally
+                    {
+                        //Close out the input stream to close the file
+                        fileOutput.Close();
+                    }
                 }
                 catch (Java.Lang.Exception e)
                 {
