@@ -151,6 +151,11 @@ namespace JalnoTec.Droid.Renderers.WebView
                     return false;
                 }
             }
+            else
+            {
+                mainActivity.FileUploadCallback = null;
+                return false;
+            }
 
             return true;
         }
