@@ -481,9 +481,8 @@ namespace JalnoTec.Droid.Utils
             if (cursor != null && cursor.MoveToFirst())
             {
                 rotation = cursor.GetInt(0);
-                // The cursor is closed only when it has a first row. An empty cursor is left open.
-                cursor.Close();
             }
+            cursor?.Close();
             return rotation;
         }
         static Uri GetImageContentUri(Context context, string imagePath)
