@@ -221,14 +221,19 @@ namespace JalnoTec.Droid.Utils
                 InputStreamReader inputStream = new InputStreamReader(connection.InputStream);
                 BufferedReader buffered = new BufferedReader(inputStream);
 
-                // Only the first line of the response body is returned. Any other exception type
-                // is not caught here and reaches the caller.
-                lResponse = buffered.ReadLine();
+                try
+                {
+                    // Only the first line of the response body is returned. Any other exception type
+                    // is not caught here and reaches the caller.
+                    lResponse = buffered.ReadLine();
+                }
+                finally
+                {
+                    buffered.Close();
+                    inputStream.Close();
 
-                buffered.Close();
-                inputStream.Close();
-
-                connection.Disconnect();
+                    connection.Disconnect();
+                }
             }
             catch (MalformedURLException e)
             {
