@@ -997,7 +997,7 @@ namespace JalnoTec.Droid
                         {
                             Intent intent = new Intent();
                             intent.SetAction(Android.Provider.Settings.ActionAppNotificationSettings);
-                            if ((int)Build.VERSION.SdkInt >= 8)
+                            if ((int)Build.VERSION.SdkInt >= 26)
                             {
                                 intent.PutExtra(Android.Provider.Settings.ExtraAppPackage, this.PackageName);
                             }
