@@ -126,7 +126,7 @@ namespace JalnoTec.Droid
 
             SetKeybroadType(this, false);
 
-            OfflinePackage.GetConfigStatusEvent += delegate (object status, string message)
+            OfflinePackage.GetConfigStatusEvent += configStatusHandler = delegate (object status, string message)
             {
                 string appName = this.Resources.GetString(Resource.String.alertstrAppName);
                 if (status != null)
@@ -1424,6 +1424,7 @@ namespace JalnoTec.Droid
 
         protected override void OnDestroy()
         {
+            OfflinePackage.GetConfigStatusEvent -= configStatusHandler;
             base.OnDestroy();
         }
 
@@ -1985,6 +1986,8 @@ namespace JalnoTec.Droid
         private static Dictionary<string, string> commonDict = new Dictionary<string, string>();
         
         private bool lastOfflineStatus = false;
+
+        private EventHandler<string> configStatusHandler;
 
         private void OnNetworkStatusChanged(object sender, EventArgs e)
         {
