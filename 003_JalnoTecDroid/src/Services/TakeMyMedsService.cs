@@ -60,6 +60,7 @@ namespace JalnoTec.Droid.Services
                     var resources = Resources;
 
                     var tempIntent = new Intent(ApplicationContext, typeof(MainActivity));
+                    tempIntent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
                     tempIntent.PutExtra("set_tab", "TAKEMYMEDS");
                     tempIntent.PutExtra("notification_id", intent.Extras.GetInt(TakeMyMeds.ID));
 
@@ -169,7 +170,7 @@ namespace JalnoTec.Droid.Services
                     }
 
                     var notification = builder.Build();
-                    notification.Flags |= NotificationFlags.AutoCancel | (NotificationFlags)(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
+                    notification.Flags |= NotificationFlags.AutoCancel;
                     // The reminder id is the notification id, so a new alert for the same reminder
                     // replaces the old one. A zero id gets a time-based id.
                     notificationManager.Notify(currentId > 0 ? currentId : (int)Java.Lang.JavaSystem.CurrentTimeMillis(), notification);
