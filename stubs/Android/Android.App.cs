@@ -218,6 +218,8 @@ namespace Android.App
 
     public abstract class Service : ContextWrapper
     {
+        internal int LastStartId;
+
         protected Service() : base(null)
         {
         }
@@ -225,6 +227,9 @@ namespace Android.App
         public Application Application => Application.Instance;
 
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+
+        // Done with its starts up to startId: unless a later start came in, the OS ends the service.
+        public void StopSelf(int startId) => Device.StopSelf(this, startId);
 
         public abstract IBinder OnBind(Intent intent);
     }

@@ -589,9 +589,17 @@ namespace Android.Host
                     services[type] = service = (Service)Activator.CreateInstance(type);
                     service.Attach(Application.Instance);
                 }
-                service.OnStartCommand(intent, 0, ++startId);
+                service.OnStartCommand(intent, 0, service.LastStartId = ++startId);
             });
             return intent.Component;
+        }
+
+        internal static void StopSelf(Service service, int id)
+        {
+            if (id == service.LastStartId && services.GetValueOrDefault(service.GetType()) == service)
+            {
+                services.Remove(service.GetType());
+            }
         }
 
         static void SendBroadcast(Intent intent) => Os.Post(() =>

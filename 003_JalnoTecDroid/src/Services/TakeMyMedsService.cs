@@ -184,6 +184,7 @@ namespace JalnoTec.Droid.Services
             Action myAction = () =>
             {
                 TakeMyMeds.TakeMyMeds_UpdateAllNotifications(ApplicationContext);
+                StopSelf(startId);
             };
             handler.PostDelayed(myAction, 1000);
 
