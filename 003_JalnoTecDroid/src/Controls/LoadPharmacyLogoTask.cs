@@ -28,7 +28,11 @@ namespace JalnoTec.Droid.Controls
             try
             {
                 URLConnection connection = new URL(pharmacyLogoURL.Replace(" ", "%20")).OpenConnection();
-                Bitmap image = BitmapFactory.DecodeStream(connection.InputStream);
+                Bitmap image;
+                using (System.IO.Stream input = connection.InputStream)
+                {
+                    image = BitmapFactory.DecodeStream(input);
+                }
 
                 if (image != null)
                 {
