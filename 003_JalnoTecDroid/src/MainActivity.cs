@@ -126,7 +126,7 @@ namespace JalnoTec.Droid
 
             SetKeybroadType(this, false);
 
-            OfflinePackage.GetConfigStatusEvent += delegate (object status, string message)
+            OfflinePackage.GetConfigStatusEvent += configStatusHandler = delegate (object status, string message)
             {
                 string appName = this.Resources.GetString(Resource.String.alertstrAppName);
                 if (status != null)
@@ -998,7 +998,7 @@ namespace JalnoTec.Droid
                         {
                             Intent intent = new Intent();
                             intent.SetAction(Android.Provider.Settings.ActionAppNotificationSettings);
-                            if ((int)Build.VERSION.SdkInt >= 8)
+                            if ((int)Build.VERSION.SdkInt >= 26)
                             {
                                 intent.PutExtra(Android.Provider.Settings.ExtraAppPackage, this.PackageName);
                             }
@@ -1430,6 +1430,7 @@ namespace JalnoTec.Droid
         protected override void OnDestroy()
         {
             Android.App.Application.Context.UnregisterReceiver(networkStatusReceiver);
+            OfflinePackage.GetConfigStatusEvent -= configStatusHandler;
             base.OnDestroy();
         }
 
@@ -1992,6 +1993,8 @@ namespace JalnoTec.Droid
         private static Dictionary<string, string> commonDict = new Dictionary<string, string>();
         
         private bool lastOfflineStatus = false;
+
+        private EventHandler<string> configStatusHandler;
 
         private void OnNetworkStatusChanged(object sender, EventArgs e)
         {

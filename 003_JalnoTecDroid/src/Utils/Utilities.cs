@@ -226,14 +226,19 @@ namespace JalnoTec.Droid.Utils
                 InputStreamReader inputStream = new InputStreamReader(connection.InputStream);
                 BufferedReader buffered = new BufferedReader(inputStream);
 
-                // Only the first line of the response body is returned. Any other exception type
-                // is not caught here and reaches the caller.
-                lResponse = buffered.ReadLine();
+                try
+                {
+                    // Only the first line of the response body is returned. Any other exception type
+                    // is not caught here and reaches the caller.
+                    lResponse = buffered.ReadLine();
+                }
+                finally
+                {
+                    buffered.Close();
+                    inputStream.Close();
 
-                buffered.Close();
-                inputStream.Close();
-
-                connection.Disconnect();
+                    connection.Disconnect();
+                }
             }
             catch (MalformedURLException e)
             {
@@ -485,9 +490,8 @@ namespace JalnoTec.Droid.Utils
             if (cursor != null && cursor.MoveToFirst())
             {
                 rotation = cursor.GetInt(0);
-                // The cursor is closed only when it has a first row. An empty cursor is left open.
-                cursor.Close();
             }
+            cursor?.Close();
             return rotation;
         }
         static Uri GetImageContentUri(Context context, string imagePath)
