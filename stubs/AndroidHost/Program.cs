@@ -245,6 +245,9 @@ static class Program
             case "wait":
                 Os.Pump(int.Parse(rest));
                 return true;
+            case "link":
+                Screen.Navigate(rest);
+                return true;
         }
         return false;
     }
