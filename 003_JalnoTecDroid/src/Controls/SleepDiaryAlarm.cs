@@ -61,7 +61,8 @@ namespace JalnoTec.Droid.Controls
                 {
                     JSONObject alarm = alarms.GetJSONObject(i);
                     // Alarms are matched by responseId. A new alarm gets the ID count + 1, so with
-                    // three saved alarms it gets 4. A known alarm is replaced at its position and keeps its ID.
+                    // three saved alarms it gets 4. A known alarm is replaced at its position and
+                    // keeps its ID.
                     int index = GetSleepDiaryNotificationIndex(context, alarm.OptString(RESPONSEID, ""));
                     if (index == -1)
                     {
