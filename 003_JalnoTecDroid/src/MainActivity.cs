@@ -1967,6 +1967,7 @@ namespace JalnoTec.Droid
         
         private bool mIsCameraOpen;
         private NetworkStatusBroadcastReceiver networkStatusReceiver;
+        private EventHandler<string> configStatusHandler;
 
         public bool IsOpenMessageFromLockScreen = false;
 
@@ -1993,8 +1994,6 @@ namespace JalnoTec.Droid
         private static Dictionary<string, string> commonDict = new Dictionary<string, string>();
         
         private bool lastOfflineStatus = false;
-
-        private EventHandler<string> configStatusHandler;
 
         private void OnNetworkStatusChanged(object sender, EventArgs e)
         {
