@@ -21,7 +21,7 @@ namespace JalnoTec.Tests
             {
             }
 
-            public override void UncaughtException(Java.Lang.Thread p0, Java.Lang.Throwable p1) => Caught = p1;
+            public override void UncaughtException(Java.Lang.Thread thread, Java.Lang.Throwable ex) => Caught = ex;
         }
 
         [Fact]

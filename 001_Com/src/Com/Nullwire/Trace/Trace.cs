@@ -74,14 +74,14 @@ namespace Com.Nullwire.Trace {
 		}
 		
 		/// <summary>
-		/// Creates a new Java object whose constructor receives p0. A null p0 reaches Java as a
-		/// null reference.
+		/// Creates a new Java object whose constructor receives defaultExceptionHandler. A null
+		/// defaultExceptionHandler reaches Java as a null reference.
 		/// </summary>
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2076:RequireDynamicallyAccessedMembersAttribute", Justification = "https://github.com/xamarin/xamarin-android/issues/8722")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2087:RequireDynamicallyAccessedMembers", Justification = "https://github.com/xamarin/xamarin-android/issues/8722")]
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2067", Justification = "<Pending>")]
 		[global::Android.Runtime.Register (".ctor", "(Ljava/lang/Thread$UncaughtExceptionHandler;)V", "")]
-		public unsafe DefaultExceptionHandler (global::Java.Lang.Thread.IUncaughtExceptionHandler p0) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		public unsafe DefaultExceptionHandler (global::Java.Lang.Thread.IUncaughtExceptionHandler defaultExceptionHandler) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// A handle is already set when this object is being built around an existing Java
 			// instance, so no second Java object is created.
@@ -90,19 +90,19 @@ namespace Com.Nullwire.Trace {
 			
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
+				__args [0] = new JniArgumentValue ((defaultExceptionHandler == null) ? IntPtr.Zero : ((global::Java.Lang.Object) defaultExceptionHandler).Handle);
 				// Passing the runtime type lets a managed subclass be created as its own Java peer
 				// class instead of this base class.
-				var __r = _members.InstanceMethods.StartCreateInstance ("(Ljava/lang/Thread$UncaughtExceptionHandler;)V", ((object) this).GetType (), __args);
+				var __r = _members.InstanceMethods.StartCreateInstance ("(Ljava/lang/Thread$UncaughtExceptionHandler;)V", GetType (), __args);
 				// The handle must be set before FinishCreateInstance, which runs the Java
 				// constructor against this instance. TransferLocalRef makes the wrapper take over
 				// the local reference.
 				SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
 				_members.InstanceMethods.FinishCreateInstance ("(Ljava/lang/Thread$UncaughtExceptionHandler;)V", this, __args);
 			} finally {
-				// Only p0's raw handle was passed. KeepAlive stops the GC from collecting p0, and
-				// releasing that handle, before Java returns.
-				global::System.GC.KeepAlive (p0);
+				// Only defaultExceptionHandler's raw handle was passed. KeepAlive stops the GC from
+				// collecting defaultExceptionHandler, and releasing that handle, before Java returns.
+				global::System.GC.KeepAlive (defaultExceptionHandler);
 			}
 		}
 		
@@ -120,37 +120,37 @@ namespace Com.Nullwire.Trace {
 		/// <summary>
 		/// Entry point when Java calls uncaughtException on a managed subclass. DoNotTransfer is
 		/// used because the references stay owned by the Java caller for the call. A null from Java
-		/// still arrives as a null p0 or p1, whatever the ! says.
+		/// still arrives as a null thread or ex, whatever the ! says.
 		/// </summary>
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2076:RequireDynamicallyAccessedMembersAttribute", Justification = "https://github.com/xamarin/xamarin-android/issues/8722")]
-		static void n_UncaughtException_Ljava_lang_Thread_Ljava_lang_Throwable_ (IntPtr jnienv, IntPtr native__this, IntPtr native_p0, IntPtr native_p1)
+		static void n_UncaughtException_Ljava_lang_Thread_Ljava_lang_Throwable_ (IntPtr jnienv, IntPtr native__this, IntPtr native_thread, IntPtr native_ex)
 		{
 			DefaultExceptionHandler __this = global::Java.Lang.Object.GetObject<DefaultExceptionHandler> (jnienv, native__this, JniHandleOwnership.DoNotTransfer)!;
-			global::Java.Lang.Thread p0 = global::Java.Lang.Object.GetObject<global::Java.Lang.Thread> (native_p0, JniHandleOwnership.DoNotTransfer)!;
-			global::Java.Lang.Throwable p1 = global::Java.Lang.Object.GetObject<global::Java.Lang.Throwable> (native_p1, JniHandleOwnership.DoNotTransfer)!;
+			global::Java.Lang.Thread thread = global::Java.Lang.Object.GetObject<global::Java.Lang.Thread> (native_thread, JniHandleOwnership.DoNotTransfer)!;
+			global::Java.Lang.Throwable ex = global::Java.Lang.Object.GetObject<global::Java.Lang.Throwable> (native_ex, JniHandleOwnership.DoNotTransfer)!;
 			// Dispatches through the virtual method so a managed override runs. Without an
 			// override, it calls back into Java's implementation.
-			__this.UncaughtException (p0, p1);
+			__this.UncaughtException (thread, ex);
 		}
 		
 		/// <summary>
 		/// The third argument names the connector method above and must match it exactly.
 		/// </summary>
 		[global::Android.Runtime.Register ("uncaughtException", "(Ljava/lang/Thread;Ljava/lang/Throwable;)V", "GetUncaughtException_Ljava_lang_Thread_Ljava_lang_Throwable_Handler")]
-		public virtual unsafe void UncaughtException (global::Java.Lang.Thread p0, global::Java.Lang.Throwable p1)
+		public virtual unsafe void UncaughtException (global::Java.Lang.Thread thread, global::Java.Lang.Throwable ex)
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
-				__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
-				__args [1] = new JniArgumentValue ((p1 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
+				__args [0] = new JniArgumentValue ((thread == null) ? IntPtr.Zero : thread.Handle);
+				__args [1] = new JniArgumentValue ((ex == null) ? IntPtr.Zero : ((global::Java.Lang.Object) ex).Handle);
 				// The key is "name.signature" and must match the Java method exactly. A mismatch
 				// only fails at run time, when the method is first looked up.
 				_members.InstanceMethods.InvokeVirtualVoidMethod ("uncaughtException.(Ljava/lang/Thread;Ljava/lang/Throwable;)V", this, __args);
 			} finally {
 				// Both arguments are kept alive until Java returns, since only their raw handles
 				// were passed.
-				global::System.GC.KeepAlive (p0);
-				global::System.GC.KeepAlive (p1);
+				global::System.GC.KeepAlive (thread);
+				global::System.GC.KeepAlive (ex);
 			}
 		}
 		
@@ -246,7 +246,7 @@ namespace Com.Nullwire.Trace {
 
 			try {
 				// The constructor takes no arguments, so null is passed as the argument array.
-				var __r = _members.InstanceMethods.StartCreateInstance ("()V", ((object) this).GetType (), null);
+				var __r = _members.InstanceMethods.StartCreateInstance ("()V", GetType (), null);
 				SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
 				_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
 			} finally {
@@ -259,35 +259,36 @@ namespace Com.Nullwire.Trace {
 		/// </summary>
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2076:RequireDynamicallyAccessedMembersAttribute", Justification = "https://github.com/xamarin/xamarin-android/issues/8722")]
 		[global::Android.Runtime.Register ("register", "(Landroid/content/Context;)Z", "")]
-		public static unsafe bool Register (global::Android.Content.Context p0)
+		public static unsafe bool Register (global::Android.Content.Context context)
 		{
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
+				__args [0] = new JniArgumentValue ((context == null) ? IntPtr.Zero : context.Handle);
 				return _members.StaticMethods.InvokeBooleanMethod ("register.(Landroid/content/Context;)Z", __args);
 			} finally {
-				global::System.GC.KeepAlive (p0);
+				global::System.GC.KeepAlive (context);
 			}
 		}
 		
 		/// <summary>
-		/// Overload with a string argument. p1 is copied into a new Java string before the call.
+		/// Overload with the URL that traces are sent to. url is copied into a new Java string
+		/// before the call.
 		/// </summary>
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessage ("Trimming", "IL2076:RequireDynamicallyAccessedMembersAttribute", Justification = "https://github.com/xamarin/xamarin-android/issues/8722")]
 		[global::Android.Runtime.Register ("register", "(Landroid/content/Context;Ljava/lang/String;)V", "")]
-		public static unsafe void Register (global::Android.Content.Context p0, string p1)
+		public static unsafe void Register (global::Android.Content.Context context, string url)
 		{
-			IntPtr native_p1 = JNIEnv.NewString (p1);
+			IntPtr native_url = JNIEnv.NewString (url);
 			try {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [2];
-				__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
-				__args [1] = new JniArgumentValue (native_p1);
+				__args [0] = new JniArgumentValue ((context == null) ? IntPtr.Zero : context.Handle);
+				__args [1] = new JniArgumentValue (native_url);
 				_members.StaticMethods.InvokeVoidMethod ("register.(Landroid/content/Context;Ljava/lang/String;)V", __args);
 			} finally {
 				// Runs even if the Java call throws, so the local string reference is always
 				// released.
-				JNIEnv.DeleteLocalRef (native_p1);
-				global::System.GC.KeepAlive (p0);
+				JNIEnv.DeleteLocalRef (native_url);
+				global::System.GC.KeepAlive (context);
 			}
 		}
 		
@@ -471,7 +472,7 @@ namespace Com.Nullwire.Trace {
 				return;
 
 			try {
-				var __r = _members.InstanceMethods.StartCreateInstance ("()V", ((object) this).GetType (), null);
+				var __r = _members.InstanceMethods.StartCreateInstance ("()V", GetType (), null);
 				SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
 				_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
 			} finally {

@@ -16,17 +16,17 @@ namespace Com.Diegocarloslima.Byakugallery.Lib {
 		/// Register keeps each Java field name, so every constant maps to its Java counterpart.
 		/// </summary>
 		[global::Android.Runtime.Register ("BUILD_TYPE")]
-		public const string BuildType = (string) "release";
+		public const string BuildType = "release";
 		[global::Android.Runtime.Register ("DEBUG")]
-		public const bool Debug = (bool) false;
+		public const bool Debug = false;
 		[global::Android.Runtime.Register ("FLAVOR")]
-		public const string Flavor = (string) "";
+		public const string Flavor = "";
 		[global::Android.Runtime.Register ("PACKAGE_NAME")]
-		public const string PackageName = (string) "com.diegocarloslima.byakugallery.lib";
+		public const string PackageName = "com.diegocarloslima.byakugallery.lib";
 		[global::Android.Runtime.Register ("VERSION_CODE")]
-		public const int VersionCode = (int) 10;
+		public const int VersionCode = 10;
 		[global::Android.Runtime.Register ("VERSION_NAME")]
-		public const string VersionName = (string) "";
+		public const string VersionName = "";
 		
 		/// <summary>
 		/// Raw JNI handle of the Java class, shared through _members.
@@ -86,7 +86,7 @@ namespace Com.Diegocarloslima.Byakugallery.Lib {
 				return;
 
 			try {
-				var __r = _members.InstanceMethods.StartCreateInstance ("()V", ((object) this).GetType (), null);
+				var __r = _members.InstanceMethods.StartCreateInstance ("()V", GetType (), null);
 				SetHandle (__r.Handle, JniHandleOwnership.TransferLocalRef);
 				_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
 			} finally {
