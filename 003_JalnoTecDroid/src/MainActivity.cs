@@ -286,7 +286,7 @@ namespace JalnoTec.Droid
             }
             else
             {
-                if (!instancePackage.IsPacketDownloaded())
+                if (!instancePackage.IsPackageDownloaded())
                 {
                     new AlertDialog.Builder(context).SetTitle("Could not connect.").SetMessage("Unable to establish a connection to " + this.Resources.GetString(Resource.String.alertstrAppName) + ".")
                         .SetNegativeButton("Exit", delegate (object o, DialogClickEventArgs e)
@@ -490,7 +490,7 @@ namespace JalnoTec.Droid
                         {
                             isUpgradedFromVersion5 = true;
                             RestService instanceRestService = new RestService();
-                            HttpResponseMessage response = instanceRestService.DecyptLegacyCredentialAsync(new { member_no = memberId, commonword = commonword }).Result;
+                            HttpResponseMessage response = instanceRestService.DecryptLegacyCredentialAsync(new { member_no = memberId, commonword = commonword }).Result;
                             if (response.StatusCode == HttpStatusCode.OK)
                             {
                                 string responseContent = response.Content.ReadAsStringAsync().Result;

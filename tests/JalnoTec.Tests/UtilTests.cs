@@ -22,7 +22,7 @@ namespace JalnoTec.Tests
             Assert.Equal("success", XMLUtilities.InitWithXMLString(xml));
             var settings = Global.AppStateSettings;
             Assert.Equal("http://127.0.0.1:9/p", settings.CONNECTION_PATH);
-            Assert.Equal("http://127.0.0.1:9/p/webservices/Master.asmx/UploadPhotoData", settings.URL_PHOTO_WEBSERIVCE);
+            Assert.Equal("http://127.0.0.1:9/p/webservices/Master.asmx/UploadPhotoData", settings.URL_PHOTO_WEBSERVICE);
             Assert.Equal("2", settings.GET_PARAMS_FOR_APP_POPUP_STATUS);
             Assert.Equal(shown, settings.GET_PARAMS_FOR_APP_POPUP_MSG);
         }

@@ -10,8 +10,8 @@ namespace JalnoTec.Core.Models
         /// <summary>
         /// 用国内地址下载，这个json 文件的  appVersion 的值作为客户端版本号，每次 HTML 更新随  appVersion 改变.
         /// </summary>
-        /// <value>The verion.</value>
+        /// <value>The version.</value>
         [JsonProperty("appVersion")]
-        public string Verion { get; set; }
+        public string Version { get; set; }
     }
 }

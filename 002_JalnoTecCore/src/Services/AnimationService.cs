@@ -21,57 +21,57 @@ namespace JalnoTec.Core.Services
 
         }
 
-        public static AnimationSequenceModel SetAnimationSequence(string fileNamePattern, int frame, double duration, double pauseDuration, int reapeat)
+        public static AnimationSequenceModel SetAnimationSequence(string fileNamePattern, int frames, double duration, double pauseDuration, int repeat)
         {
 
             AnimationSequenceModel animationInstance = new AnimationSequenceModel();
             animationInstance.FileNamePattern = fileNamePattern;
-            animationInstance.Frames = frame;
+            animationInstance.Frames = frames;
             if (duration != -1)
             {
                 animationInstance.Duration = duration;
             }
 
             animationInstance.PauseDuration = pauseDuration;
-            animationInstance.Repeat = reapeat;
+            animationInstance.Repeat = repeat;
 
             return animationInstance;
 
         }
 
-        public static AnimationSequenceModel SetAnimationSequenceLoop(string fileNamePattern, int frame, double duration, double pauseDuration, int reapeat)
+        public static AnimationSequenceModel SetAnimationSequenceLoop(string fileNamePattern, int frames, double duration, double pauseDuration, int repeat)
         {
 
             AnimationSequenceModel animationInstance = CreateLoopAnimationSequenceInstance();
 
             animationInstance.FileNamePattern = fileNamePattern;
-            animationInstance.Frames = frame;
+            animationInstance.Frames = frames;
             if (duration != -1)
             {
                 animationInstance.Duration = duration;
             }
 
             animationInstance.PauseDuration = pauseDuration;
-            animationInstance.Repeat = reapeat;
+            animationInstance.Repeat = repeat;
 
             return animationInstance;
 
         }
 
-        public static AnimationSequenceModel SetAnimationSequenceAction(string fileNamePattern, int frame, double duration, double pauseDuration, int reapeat)
+        public static AnimationSequenceModel SetAnimationSequenceAction(string fileNamePattern, int frames, double duration, double pauseDuration, int repeat)
         {
 
             AnimationSequenceModel animationInstance = CreateActionAnimationSequenceInstance();
 
             animationInstance.FileNamePattern = fileNamePattern;
-            animationInstance.Frames = frame;
+            animationInstance.Frames = frames;
             if (duration != -1)
             {
                 animationInstance.Duration = duration;
             }
 
             animationInstance.PauseDuration = pauseDuration;
-            animationInstance.Repeat = reapeat;
+            animationInstance.Repeat = repeat;
 
             return animationInstance;
         }

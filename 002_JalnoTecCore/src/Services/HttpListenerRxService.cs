@@ -85,7 +85,7 @@ namespace JalnoTec.Core.Services
                 //只回复静态页面
                 response.Headers.Add("Date", DateTime.UtcNow.ToString("r"));
 
-                // Deafult window
+                // Default window
                 if (string.IsNullOrEmpty(fileName))
                 {
                     fileName = "index.html";

@@ -39,8 +39,7 @@ namespace JalnoTec.Core.Services
                                             Encoding.UTF8, "application/json");
             try
             {
-                var response = await httpClient.PostAsync("/api/v1/config/appsettings", content).ConfigureAwait(false);
-                return response;
+                return await httpClient.PostAsync("/api/v1/config/appsettings", content).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -51,14 +50,13 @@ namespace JalnoTec.Core.Services
         /// <summary>
         /// Same error handling as GetConfigAsync: failures come back as a 417 response.
         /// </summary>
-        public async Task<HttpResponseMessage> DecyptLegacyCredentialAsync<T>(T item)
+        public async Task<HttpResponseMessage> DecryptLegacyCredentialAsync<T>(T item)
         {
             var content = new StringContent(JsonConvert.SerializeObject(item),
                                             Encoding.UTF8, "application/json");
             try
             {
-                var response = await httpClient.PostAsync("/api/v1/account/decyptLegacyCredential", content).ConfigureAwait(false);
-                return response;
+                return await httpClient.PostAsync("/api/v1/account/decyptLegacyCredential", content).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -82,7 +80,7 @@ namespace JalnoTec.Core.Services
                     // end with a slash.
                     result = JsonConvert.DeserializeObject<MobiVersion>(
                     wc.DownloadString(
-                        Path.Combine(AppConfiguration.RELEASE_HOST_ADDRESS, "assets/app.config.json"))).Verion;
+                        Path.Combine(AppConfiguration.RELEASE_HOST_ADDRESS, "assets/app.config.json"))).Version;
                 }
                 catch (Exception e)
                 {

@@ -37,7 +37,7 @@ namespace JalnoTec.Core.Settings
 
 		public string CONNECTION_PATH = "";
 		public static bool EXCEPTION_LOG = false;
-		public string URL_PHOTO_WEBSERIVCE = "";
+		public string URL_PHOTO_WEBSERVICE = "";
 		public string GET_PARAMS_FOR_APP_POPUP_MSG = "";
 		public string GET_PARAMS_FOR_APP_POPUP_STATUS = "";
 		public bool USER_INTERACTION_ENABLED = true;

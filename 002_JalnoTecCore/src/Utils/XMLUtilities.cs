@@ -6,7 +6,7 @@ namespace JalnoTec.Core.Utils
 {
     public class XMLUtilities
     {
-        public static string InitWithXMLString(string aXMLString)
+        public static string InitWithXMLString(string xmlString)
         {
             string result = "success";
 
@@ -14,26 +14,26 @@ namespace JalnoTec.Core.Utils
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
-                xmlDoc.LoadXml(aXMLString);
+                xmlDoc.LoadXml(xmlString);
 
                 XmlNodeList rootNode = xmlDoc.GetElementsByTagName("soap:Envelope");
                 if (rootNode == null || (rootNode != null && rootNode.Count <= 0))
                     return "soap_null";
 
-                foreach (XmlNode lNode in xmlDoc.GetElementsByTagName("GetParametersForAppResponse_Data"))
+                foreach (XmlNode node in xmlDoc.GetElementsByTagName("GetParametersForAppResponse_Data"))
                 {
-                    XmlElement lElement = (XmlElement)lNode;
-                    string connectionPath = lElement.GetElementsByTagName("ConnectionPath")[0].InnerText;
-                    string supportedStatus = lElement.GetElementsByTagName("SupportedStatus")[0].InnerText;
+                    XmlElement element = (XmlElement)node;
+                    string connectionPath = element.GetElementsByTagName("ConnectionPath")[0].InnerText;
+                    string supportedStatus = element.GetElementsByTagName("SupportedStatus")[0].InnerText;
 
                     Global.AppStateSettings.CONNECTION_PATH = connectionPath;
-                    Global.AppStateSettings.URL_PHOTO_WEBSERIVCE = connectionPath + "/webservices/Master.asmx/UploadPhotoData";
+                    Global.AppStateSettings.URL_PHOTO_WEBSERVICE = connectionPath + "/webservices/Master.asmx/UploadPhotoData";
                     Global.AppStateSettings.GET_PARAMS_FOR_APP_POPUP_STATUS = supportedStatus;
 
-                    XmlNodeList messageNodes = lElement.GetElementsByTagName("Message");
+                    XmlNodeList messageNodes = element.GetElementsByTagName("Message");
                     if (messageNodes != null && messageNodes.Count > 0)
                     {
-                        string message = lElement.GetElementsByTagName("Message")[0].InnerText;
+                        string message = element.GetElementsByTagName("Message")[0].InnerText;
                         if (supportedStatus.Equals("2") && !message.Equals(""))
                         {
                             Global.AppStateSettings.GET_PARAMS_FOR_APP_POPUP_MSG = message;
