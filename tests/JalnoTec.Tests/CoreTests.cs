@@ -48,7 +48,7 @@ namespace JalnoTec.Tests
             await db.SaveStoreAsync(Row("token", "save-other", "b"));
             await db.SaveStoreAsync(Row("token", "save", "c"));
 
-            Assert.Equal(new[] { "c" }, (await db.GetstoresByGroupAsync("save")).Select(s => s.Value));
+            Assert.Equal(new[] { "c" }, (await db.GetStoresByGroupAsync("save")).Select(s => s.Value));
             Assert.Equal("b", (await new LocalDatabase().GetStoreByKeyAndGroupAsync("token", "save-other")).Value);
         }
 

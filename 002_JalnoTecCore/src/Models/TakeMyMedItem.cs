@@ -32,7 +32,7 @@ namespace JalnoTec.Core.Models
                    )
                 {
                     return 0;
-                };
+                }
                 return 1;
             }
         }

@@ -16,12 +16,12 @@ namespace JalnoTec.Core.Supports
             _database.CreateTableAsync<LocalStore>().Wait();
         }
 
-        public Task<List<LocalStore>> GetstoresAsync()
+        public Task<List<LocalStore>> GetStoresAsync()
         {
             return _database.Table<LocalStore>().ToListAsync();
         }
 
-        public Task<List<LocalStore>> GetstoresByGroupAsync(string group)
+        public Task<List<LocalStore>> GetStoresByGroupAsync(string group)
         {
             return _database.Table<LocalStore>()
                 .Where(x => x.Group == group && x.Key != "initApp")
@@ -60,10 +60,10 @@ namespace JalnoTec.Core.Supports
 
         public void DeleteGroup(string groupName)
         {
-            var items = GetstoresByGroupAsync(groupName).Result;
+            var items = GetStoresByGroupAsync(groupName).Result;
             foreach (var item in items)
             {
-                var deleteletResult = DeleteStoreAsync(item).Result;
+                DeleteStoreAsync(item).Wait();
             }
         }
 

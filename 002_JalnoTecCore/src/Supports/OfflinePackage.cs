@@ -17,20 +17,20 @@ namespace JalnoTec.Core.Supports
     public class OfflinePackage
     {
         public static string Version { get; set; }
-        public static string PacketUrl { get; set; }
+        public static string PackageUrl { get; set; }
 
         public void DownloadFile()
         {
-            if (!IsPacketDownloaded())
+            if (!IsPackageDownloaded())
             {
                 if (!Directory.Exists(AppConfiguration.OfflineMode.Package))
                 {
                     Directory.CreateDirectory(AppConfiguration.OfflineMode.Package);
                 }
 
-                if (!String.IsNullOrEmpty(PacketUrl))
+                if (!String.IsNullOrEmpty(PackageUrl))
                 {
-                    Uri url = new Uri(PacketUrl);
+                    Uri url = new Uri(PackageUrl);
 
                     WebClient client = new WebClient();
                     client.DownloadFileCompleted += (o, e) =>
@@ -128,13 +128,13 @@ namespace JalnoTec.Core.Supports
 
                                 LocalDatabase localDatabase = new LocalDatabase();
 
-                                //Get saved packet version
-                                LocalStore issample = localDatabase.GetStoreByKeyAndGroupAsync("version", AppConfiguration.OfflineMode.Group.Package).Result;
+                                //Get saved package version
+                                LocalStore savedVersion = localDatabase.GetStoreByKeyAndGroupAsync("version", AppConfiguration.OfflineMode.Group.Package).Result;
 
                                 var res = JsonConvert.DeserializeObject<VersionInfo>(e.Result);
-                                if (issample?.Value != res.Version)
+                                if (savedVersion?.Value != res.Version)
                                 {
-                                    //Save packet URL
+                                    //Save package URL
                                     localDatabase.SaveStoreAsync(new LocalStore()
                                     {
                                         CreateDate = DateTime.UtcNow,
@@ -143,11 +143,11 @@ namespace JalnoTec.Core.Supports
                                         Value = res.PackageUrl
                                     }).Wait();
                                     Version = res.Version;
-                                    PacketUrl = res.PackageUrl;
+                                    PackageUrl = res.PackageUrl;
 
                                     if (!String.IsNullOrEmpty(res.PackageUrl))
                                     {
-                                        //Download packet
+                                        //Download package
                                         DownloadFile();
                                     }
                                 }
@@ -169,7 +169,7 @@ namespace JalnoTec.Core.Supports
             }
         }
 
-        public bool IsPacketDownloaded()
+        public bool IsPackageDownloaded()
         {
             LocalDatabase localDatabase = new LocalDatabase();
             LocalStore versionInDb = localDatabase.GetStoreByKeyAndGroupAsync("version", AppConfiguration.OfflineMode.Group.Package).Result;
