@@ -45,7 +45,7 @@ namespace JalnoTec.Droid.Controls
 		/// </summary>
 		public void EvaluateJavascript(string script)
 		{
-			if ((int)Build.VERSION.SdkInt >= 19)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 			{
 				((MainActivity) MainActivity.context).RunOnUiThread(delegate () { base.EvaluateJavascript(script, null); });
 			}

@@ -11,7 +11,7 @@ namespace JalnoTec.Droid.Controls
     public class DialogEditTextboxLayout : LinearLayout
     {
         private EditText editText;
-        public DialogEditTextboxLayout(Context context,string name, string identifier) : base(context)
+        public DialogEditTextboxLayout(Context context,string name, string text) : base(context)
         {
             LinearLayout.LayoutParams layoutparams = new LinearLayout.LayoutParams(
                 LayoutParams.MatchParent,
@@ -22,16 +22,16 @@ namespace JalnoTec.Droid.Controls
             layoutparams.SetMargins(15, 0, 15, 0);
             base.LayoutParameters = layoutparams;
             Orientation = Orientation.Vertical;
-            var parent = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
-            var childAddRecipe = parent.Inflate(Resource.Layout.EditText, null, false);
-            TextView title = childAddRecipe.FindViewById<TextView>(Resource.Id.TextViewTitle);
-            editText = childAddRecipe.FindViewById<EditText>(Resource.Id.EditTextBox);
+            var inflater = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
+            var row = inflater.Inflate(Resource.Layout.EditText, null, false);
+            TextView title = row.FindViewById<TextView>(Resource.Id.TextViewTitle);
+            editText = row.FindViewById<EditText>(Resource.Id.EditTextBox);
             title.Text = name;
-            editText.Text = identifier;
+            editText.Text = text;
             // Puts the cursor after the prefilled text so typing appends rather than inserting at
             // the start.
             editText.SetSelection(editText.Text.Length);
-            AddView(childAddRecipe);
+            AddView(row);
         }
 
         public EditText GetEditText()

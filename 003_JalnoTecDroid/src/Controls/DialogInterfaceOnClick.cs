@@ -31,8 +31,7 @@ namespace JalnoTec.Droid.Controls
 				inputMethodManager.HideSoftInputFromWindow(EditTextboxLayout.GetEditText().WindowToken, 0);
 				// Both arguments sit inside single-quoted JavaScript strings, so they must be
 				// escaped. For example, it's becomes it\'s.
-				string OnQuestionAnsweredScript = string.Format("openEditTextDialogAndroidDone('{0}', '{1}');", EscapeJavascript(value), EscapeJavascript(EditTextboxLayout.GetEditText().Text));
-				CustomWebView.GetInstance(context).EvaluateJavascript(OnQuestionAnsweredScript);
+				CustomWebView.GetInstance(context).EvaluateJavascript(string.Format("openEditTextDialogAndroidDone('{0}', '{1}');", EscapeJavascript(value), EscapeJavascript(EditTextboxLayout.GetEditText().Text)));
 			}
 			else if (flags == 1)
 			{

@@ -38,7 +38,7 @@ namespace JalnoTec.Droid.Controls
 			endImage = overlayImageEnd.Substring (0, overlayImageEnd.IndexOf (".")).ToLower ().Replace ("-", "_");
 			int resID = Resources.GetIdentifier(startImage, "drawable", Utilities.GetPackageName());
 			imageLayout.SetBackgroundResource(resID);
-			if ((int)Build.VERSION.SdkInt >= 19 /*KITKAT*/ ) {
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat) {
 				vVideo.SetZOrderMediaOverlay (true);
 				vVideo.SetZOrderOnTop (true);
 			}
@@ -90,10 +90,10 @@ namespace JalnoTec.Droid.Controls
 		public void PlayVideo()
 		{
 			if (vVideo != null && !vVideo.IsPlaying && !forceStop) {
-				CustomWebView mainActivity = CustomWebView.GetInstance (context);
+				CustomWebView webView = CustomWebView.GetInstance (context);
 
-				mainActivity.EvaluateJavascript ("$('div[id^=\"MessageDetailFirstFrameImage\"]').hide();");
-				mainActivity.EvaluateJavascript ("$('div[id^=\"MessageDetailLastFrameImage\"]').show();");
+				webView.EvaluateJavascript ("$('div[id^=\"MessageDetailFirstFrameImage\"]').hide();");
+				webView.EvaluateJavascript ("$('div[id^=\"MessageDetailLastFrameImage\"]').show();");
 				
             }
 			else
@@ -118,10 +118,10 @@ namespace JalnoTec.Droid.Controls
 		{
 			forceStop = true;
 
-			CustomWebView mainActivity = CustomWebView.GetInstance (context);
+			CustomWebView webView = CustomWebView.GetInstance (context);
 
-            mainActivity.EvaluateJavascript ("$('div[id^=\"MessageDetailFirstFrameImage\"]').hide();");
-			mainActivity.EvaluateJavascript ("$('div[id^=\"MessageDetailLastFrameImage\"]').show();");
+            webView.EvaluateJavascript ("$('div[id^=\"MessageDetailFirstFrameImage\"]').hide();");
+			webView.EvaluateJavascript ("$('div[id^=\"MessageDetailLastFrameImage\"]').show();");
 
 			// Turn on the overlay-image
 			imageLayout.Visibility = ViewStates.Visible;
@@ -142,12 +142,12 @@ namespace JalnoTec.Droid.Controls
                 }
 
                 FrameLayout messageLayer = (FrameLayout) ((Android.App.Activity)context).FindViewById(Resource.Id.layoutMessageDetail);
-                FloatingVideoView fve = (FloatingVideoView)((Android.App.Activity)context).FindViewById(Resource.Id.fvVideo);
+                FloatingVideoView floatingVideo = (FloatingVideoView)((Android.App.Activity)context).FindViewById(Resource.Id.fvVideo);
 
-                if(fve != null)
+                if(floatingVideo != null)
                 {
-                    messageLayer.RemoveView(fve);
-                    fve.RemoveAllViews();
+                    messageLayer.RemoveView(floatingVideo);
+                    floatingVideo.RemoveAllViews();
                 }
             };
 

@@ -17,9 +17,9 @@ namespace JalnoTec.Droid.Controls
         {
             return useEllipsis;
         }
-        public void SetUseEllipsis(bool useEllipse)
+        public void SetUseEllipsis(bool useEllipsis)
         {
-            useEllipsis = useEllipse;
+            this.useEllipsis = useEllipsis;
         }
 
 

@@ -15,10 +15,10 @@ namespace JalnoTec.Droid.Controls
         string pharmacyLogoName;
         bool saveComplete = false;
 
-        public LoadPharmacyLogoTask(string path, string pharmacyLogoName, MainActivity context)
+        public LoadPharmacyLogoTask(string baseUrl, string pharmacyLogoName, MainActivity context)
         {
             this.context = context;
-            this.pharmacyLogoURL = path + pharmacyLogoName;
+            this.pharmacyLogoURL = baseUrl + pharmacyLogoName;
             this.pharmacyLogoName = pharmacyLogoName;
         }
 
@@ -36,12 +36,12 @@ namespace JalnoTec.Droid.Controls
 
                 if (image != null)
                 {
-                    File path = context.CacheDir;
-                    if (path != null)
+                    File cacheDir = context.CacheDir;
+                    if (cacheDir != null)
                     {
                         try
                         {
-                            File imageFile = new File(path, "pharmacyLogo.PNG");
+                            File imageFile = new File(cacheDir, "pharmacyLogo.PNG");
 
                             using (System.IO.Stream output = new System.IO.FileStream(imageFile.AbsolutePath, System.IO.FileMode.Create))
                             {

@@ -16,8 +16,7 @@ namespace JalnoTec.Droid.Controls
         }
         public Java.Lang.Object[] NewArray(int size)
         {
-            var result = new PhotoData[size];
-            return result;
+            return new PhotoData[size];
         }
     }
 }

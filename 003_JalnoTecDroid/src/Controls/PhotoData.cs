@@ -43,7 +43,7 @@ namespace JalnoTec.Droid.Controls
         {
             mCurrentPhotoPath = parcel.ReadString ();
             mPhotoAuthenticationToken = parcel.ReadString ();
-            isDone = parcel.ReadInt()==1 ? true:false;
+            isDone = parcel.ReadInt()==1;
         }
 
         public int DescribeContents()

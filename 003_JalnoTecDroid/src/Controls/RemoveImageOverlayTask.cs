@@ -39,7 +39,6 @@ namespace JalnoTec.Droid.Controls
 				// overlay stays up until playback has actually moved.
 				while (vVideo.IsPlaying && vVideo.CurrentPosition < 1) {
 					Log.Info (TAG, "waiting for video to play");
-					Java.Lang.Thread.CurrentThread ();
 					Java.Lang.Thread.Sleep (60);
 				}
 			}catch(Java.Lang.Exception e){

@@ -117,11 +117,11 @@ namespace JalnoTec.Droid.Controls
             try
             {
                 // The returned position is used directly as the array index.
-                int notificationId = GetSleepDiaryNotificationIndex(context, responseId);
-                if (notificationId != -1)
+                int index = GetSleepDiaryNotificationIndex(context, responseId);
+                if (index != -1)
                 {
                     JSONArray savedAlarms = LoadAllSleepDiaryNotifications(context);
-                    JSONObject alarm = savedAlarms.GetJSONObject(notificationId);
+                    JSONObject alarm = savedAlarms.GetJSONObject(index);
 
                     SimpleDateFormat formatter = new SimpleDateFormat("yyyy-MM-dd");
                     Date endDate = formatter.Parse(alarm.OptString(ALARMENDDATE));
@@ -221,7 +221,7 @@ namespace JalnoTec.Droid.Controls
                         {
                             alarmManager.SetExactAndAllowWhileIdle(AlarmType.RtcWakeup, cal.TimeInMillis, pendingIntent);
                         }
-                        else if ((int)Build.VERSION.SdkInt >= 19) {
+                        else if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat) {
                             alarmManager.SetExact(AlarmType.RtcWakeup, cal.TimeInMillis, pendingIntent);
                         }
                         else {
@@ -294,9 +294,9 @@ namespace JalnoTec.Droid.Controls
 
 
 
-        private static void SaveAllSleepDiaryNotifications(Context context, JSONArray o)
+        private static void SaveAllSleepDiaryNotifications(Context context, JSONArray alarms)
         {
-            Preferences.GetInstance(context).SaveStringPreference(SLEEPDIARYNOTIFICATIONS, o.ToString());
+            Preferences.GetInstance(context).SaveStringPreference(SLEEPDIARYNOTIFICATIONS, alarms.ToString());
         }
 
         /// <summary>
@@ -345,13 +345,13 @@ namespace JalnoTec.Droid.Controls
             SaveAllSleepDiaryNotifications(context, alarms);
         }
 
-        private static void UpdateStartDate(Context context, int notificationId, string startDate)
+        private static void UpdateStartDate(Context context, int index, string startDate)
         {
             try
             {
-                JSONArray o = LoadAllSleepDiaryNotifications(context);
-                o.GetJSONObject(notificationId).Put(ALARMSTARTDATE, startDate);
-                SaveAllSleepDiaryNotifications(context, o);
+                JSONArray alarms = LoadAllSleepDiaryNotifications(context);
+                alarms.GetJSONObject(index).Put(ALARMSTARTDATE, startDate);
+                SaveAllSleepDiaryNotifications(context, alarms);
             }
             catch (JSONException e)
             {
@@ -367,17 +367,17 @@ namespace JalnoTec.Droid.Controls
         /// </summary>
         public static void DisableAllSleepDiaryNotificationsWithPageReload(MainActivity context, string alarmJson)
         {
-            JalnoTec.Droid.Controls.SleepDiaryAlarm.SaveSleepDiaryNotification(context, alarmJson);
-            JalnoTec.Droid.Controls.SleepDiaryAlarm.DisableAllSleepDiaryNotifications(context);
+            SaveSleepDiaryNotification(context, alarmJson);
+            DisableAllSleepDiaryNotifications(context);
         }
         public static bool HasAlarmEnabled(MainActivity context)
         {
-            JSONArray o = JalnoTec.Droid.Controls.SleepDiaryAlarm.LoadAllSleepDiaryNotifications(context);
-            for (int i = 0; i < o.Length(); i++)
+            JSONArray alarms = LoadAllSleepDiaryNotifications(context);
+            for (int i = 0; i < alarms.Length(); i++)
             {
                 try
                 {
-                    if (o.GetJSONObject(i).OptInt(STATE) == 1)
+                    if (alarms.GetJSONObject(i).OptInt(STATE) == 1)
                     {
                         return true;
                     }

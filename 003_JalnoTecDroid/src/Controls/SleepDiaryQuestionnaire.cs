@@ -51,7 +51,7 @@ namespace JalnoTec.Droid.Controls
 
 
 
-        public static JSONArray getAllSleepDiaryResponses(Context context)
+        public static JSONArray GetAllSleepDiaryResponses(Context context)
         {
             return LoadAllSleepDiaryQuestionnaires(context);
         }
@@ -60,16 +60,16 @@ namespace JalnoTec.Droid.Controls
         /// Finds the alarm by responseId, then returns the saved response with that alarm's
         /// diaryId. Returns an empty object if either is missing.
         /// </summary>
-        public static JSONObject GetAllSleepDiaryResponsesByResponseId(Context context, string responseId)
+        public static JSONObject GetSleepDiaryResponseByResponseId(Context context, string responseId)
         {
 
             // get diaryId of answered alarm based on Id
             String diaryId = "";
-            JSONObject response = JalnoTec.Droid.Controls.SleepDiaryAlarm.GetSleepDiaryNotification(context, responseId);
+            JSONObject alarm = SleepDiaryAlarm.GetSleepDiaryNotification(context, responseId);
 
-            if (response != null)
+            if (alarm != null)
             {
-                diaryId = response.OptString(SleepDiaryQuestionnaire.DIARYID);
+                diaryId = alarm.OptString(DIARYID);
 
                 JSONArray responses = LoadAllSleepDiaryQuestionnaires(context);
                 for (int i = 0; i < responses.Length(); i++)
@@ -77,7 +77,7 @@ namespace JalnoTec.Droid.Controls
                     try
                     {
                         JSONObject savedResponse = responses.GetJSONObject(i);
-                        if (diaryId.Equals(savedResponse.OptString(SleepDiaryQuestionnaire.DIARYID), StringComparison.OrdinalIgnoreCase))
+                        if (diaryId.Equals(savedResponse.OptString(DIARYID), StringComparison.OrdinalIgnoreCase))
                         { // quiz found
                             return savedResponse;
                         }
@@ -96,15 +96,15 @@ namespace JalnoTec.Droid.Controls
         /// The argument is compared with each entry's diaryId, ignoring case. Returns the first
         /// match or -1.
         /// </summary>
-        public static int GetSleepDiaryResponseIndex(Context context, string responseId)
+        public static int GetSleepDiaryResponseIndex(Context context, string diaryId)
         {
-            JSONArray savedAlarms = LoadAllSleepDiaryQuestionnaires(context);
-            for (int i = 0; i < savedAlarms.Length(); i++)
+            JSONArray savedQuestionnaires = LoadAllSleepDiaryQuestionnaires(context);
+            for (int i = 0; i < savedQuestionnaires.Length(); i++)
             {
                 try
                 {
-                    JSONObject savedAlarm = savedAlarms.GetJSONObject(i);
-                    if (responseId.Equals(savedAlarm.OptString(DIARYID), StringComparison.OrdinalIgnoreCase))
+                    JSONObject savedQuestionnaire = savedQuestionnaires.GetJSONObject(i);
+                    if (diaryId.Equals(savedQuestionnaire.OptString(DIARYID), StringComparison.OrdinalIgnoreCase))
                     {
                         return i;
                     }
@@ -121,7 +121,7 @@ namespace JalnoTec.Droid.Controls
         /// Drops every response with a matching diaryId. Responses carry no ID field, so nothing is
         /// renumbered.
         /// </summary>
-        public static void DeleteSleepDiaryResponseByResponseId(Context context, string responseId)
+        public static void DeleteSleepDiaryResponseByDiaryId(Context context, string diaryId)
         {
             try
             {
@@ -130,10 +130,10 @@ namespace JalnoTec.Droid.Controls
 
                 for (int i = 0; i < savedQuestionnaires.Length(); i++)
                 {
-                    JSONObject alarm = savedQuestionnaires.GetJSONObject(i);
-                    if (!responseId.Equals(alarm.OptString(DIARYID, ""), StringComparison.OrdinalIgnoreCase))
+                    JSONObject questionnaire = savedQuestionnaires.GetJSONObject(i);
+                    if (!diaryId.Equals(questionnaire.OptString(DIARYID, ""), StringComparison.OrdinalIgnoreCase))
                     {
-                        newQuestionnaires.Put(alarm);
+                        newQuestionnaires.Put(questionnaire);
                     }
                 }
 
@@ -173,21 +173,21 @@ namespace JalnoTec.Droid.Controls
 
 
 
-        private static void SaveAllSleepDiaryQuestionnaires(Context context, JSONArray o)
+        private static void SaveAllSleepDiaryQuestionnaires(Context context, JSONArray questionnaires)
         {
             // The old value is deleted before the new one is saved.
             Preferences.GetInstance(context).DeleteStringPreference(SLEEPDIARYQUESTIONNAIRES);
-            Preferences.GetInstance(context).SaveStringPreference(SLEEPDIARYQUESTIONNAIRES, o.ToString());
+            Preferences.GetInstance(context).SaveStringPreference(SLEEPDIARYQUESTIONNAIRES, questionnaires.ToString());
         }
 
         private static JSONArray LoadAllSleepDiaryQuestionnaires(Context context)
         {
-            string alarmJson = Preferences.GetInstance(context).LoadStringPreference(SLEEPDIARYQUESTIONNAIRES);
-            if (alarmJson != null && !alarmJson.Equals(""))
+            string questionnairesJson = Preferences.GetInstance(context).LoadStringPreference(SLEEPDIARYQUESTIONNAIRES);
+            if (questionnairesJson != null && !questionnairesJson.Equals(""))
             {
                 try
                 {
-                    return new JSONArray(alarmJson);
+                    return new JSONArray(questionnairesJson);
                 }
                 catch (JSONException e)
                 {

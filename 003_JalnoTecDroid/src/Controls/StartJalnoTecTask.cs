@@ -14,27 +14,27 @@ namespace JalnoTec.Droid.Controls
     {
         public bool GotoDetail { get; set; } 
 
-        private Activity.TakeMyMedsAlarmActivity WrapperWebView;
+        private Activity.TakeMyMedsAlarmActivity alarmActivity;
 
-        public StartJalnoTecTask(Activity.TakeMyMedsAlarmActivity WrapperWebView)
+        public StartJalnoTecTask(Activity.TakeMyMedsAlarmActivity alarmActivity)
         {
-            this.WrapperWebView = WrapperWebView;
+            this.alarmActivity = alarmActivity;
         }
 
         public override void Run()
         {   
             // switch to main activity
-            Intent myIntent = new Intent(WrapperWebView, typeof(MainActivity));
+            Intent myIntent = new Intent(alarmActivity, typeof(MainActivity));
 
             // With GotoDetail set, MainActivity gets the TAKEMYMEDS tab and the notification ID.
             // The ID comes from the alarm activity's launch extras, which must be present.
             if (GotoDetail)
             {
                 myIntent.PutExtra("set_tab", "TAKEMYMEDS");
-                myIntent.PutExtra("notification_id", WrapperWebView.Intent.Extras.GetInt(TakeMyMeds.ID));
+                myIntent.PutExtra("notification_id", alarmActivity.Intent.Extras.GetInt(TakeMyMeds.ID));
             }
 
-            WrapperWebView.StartActivity(myIntent);
+            alarmActivity.StartActivity(myIntent);
         }
     }
 }

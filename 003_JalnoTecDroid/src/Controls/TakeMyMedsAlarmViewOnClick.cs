@@ -9,12 +9,12 @@ namespace JalnoTec.Droid.Controls
     public class TakeMyMedsAlarmViewOnClick : Java.Lang.Object, View.IOnClickListener
     {
 
-        private Activity.TakeMyMedsAlarmActivity WrapperWebView;
+        private Activity.TakeMyMedsAlarmActivity alarmActivity;
         private int ClickType;
 
-        public TakeMyMedsAlarmViewOnClick(Activity.TakeMyMedsAlarmActivity WrapperWebView, int ClickType)
+        public TakeMyMedsAlarmViewOnClick(Activity.TakeMyMedsAlarmActivity alarmActivity, int ClickType)
         {
-            this.WrapperWebView = WrapperWebView;
+            this.alarmActivity = alarmActivity;
             this.ClickType = ClickType;
         }
 
@@ -30,17 +30,17 @@ namespace JalnoTec.Droid.Controls
                     // closes.
                     Preferences.GetInstance(Android.App.Application.Context).SaveBooleanPreference("isReOpenApp", true);
                 }
-                WrapperWebView.Finish();
+                alarmActivity.Finish();
             }
             else if (ClickType == 1)
             { // event is Yes
                 // Any playing alarm sound is stopped before the app is opened on the medication
                 // tab.
-                if (WrapperWebView.mPlayer != null && WrapperWebView.mPlayer.IsPlaying)
+                if (alarmActivity.mPlayer != null && alarmActivity.mPlayer.IsPlaying)
                 {
-                    WrapperWebView.mPlayer.Stop();
+                    alarmActivity.mPlayer.Stop();
                 }
-                WrapperWebView.StartJalnoTec(true);
+                alarmActivity.StartJalnoTec(true);
 
             }
         }
