@@ -32,7 +32,7 @@ namespace JalnoTec.Droid.Services
             mainActivity.PostActionToWebView("ExternalSignInRequest", result);
         }
 
-        public async void HandlerExternalLogout(string authConfigString)
+        public async void HandleExternalLogout(string authConfigString)
         {
             var result = await AuthUtil.ProcessExternalLogout(authConfigString, browser, idToken);
 

@@ -69,7 +69,7 @@ namespace JalnoTec.Droid.Services
                 {
                     item.alertType = TakeMyMeds.ALERT_TYPE_NOTIFICATION;
                     mainActivity.PostActionToWebView("TakeMyMeds_SaveNotification", item);
-                    TakeMyMeds.TakeMyMeds_changeFullScreenAlarmToNotification(mainActivity);
+                    TakeMyMeds.TakeMyMeds_ChangeFullScreenAlarmToNotification(mainActivity);
                 })
                 .SetCancelable(false)
                 .Show();

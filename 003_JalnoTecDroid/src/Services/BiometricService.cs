@@ -340,13 +340,13 @@ namespace JalnoTec.Droid.Services
 
         private void WaitUntilAppReady()
         {
-            int count = 0;
+            int waitedMs = 0;
             // Waits in 100 ms steps, at most 50 steps, about five seconds, then carries on whether
             // or not the app is ready.
-            while (!Core.Constants.Global.AppStateSettings.APP_IS_READY && count < 5000)
+            while (!Core.Constants.Global.AppStateSettings.APP_IS_READY && waitedMs < 5000)
             {
                 System.Threading.Tasks.Task.Delay(100).Wait();
-                count += 100;
+                waitedMs += 100;
             }
         }
     }

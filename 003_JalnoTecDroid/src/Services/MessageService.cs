@@ -13,13 +13,13 @@ namespace JalnoTec.Droid.Services
             this.mainActivity = mainActivity;
         }
 
-        public void ShowRichMessage(string[] richMsgUrl, Context context)
+        public void ShowRichMessage(string[] messageParts, Context context)
         {
             // The first part is the title and the rest the message's lines; a single part is the
             // message, under the app's name.
-            bool hasTitle = richMsgUrl.Length > 1;
-            string title = hasTitle ? richMsgUrl[0] : context.Resources.GetString(Resource.String.alertstrAppName);
-            mainActivity.layoutScreen.ShowAlertDialog(title, string.Join("\n", richMsgUrl.Skip(hasTitle ? 1 : 0)), "OK");
+            bool hasTitle = messageParts.Length > 1;
+            string title = hasTitle ? messageParts[0] : context.Resources.GetString(Resource.String.alertstrAppName);
+            mainActivity.layoutScreen.ShowAlertDialog(title, string.Join("\n", messageParts.Skip(hasTitle ? 1 : 0)), "OK");
         }
     }
 }

@@ -36,7 +36,7 @@ namespace JalnoTec.Droid.Services
                 // The reminders' channel (TakeMyMedsService); creating it again has no effect.
                 var channelId = $"{GetString(Resource.String.appName)}_Alarm_ID";
                 var notificationManager = (NotificationManager)GetSystemService(NotificationService);
-                if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.O)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     notificationManager.CreateNotificationChannel(new NotificationChannel(channelId, $"{GetString(Resource.String.appName)} Alarm Channel", NotificationImportance.Default));
                 }

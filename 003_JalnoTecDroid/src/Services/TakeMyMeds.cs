@@ -76,11 +76,11 @@ namespace JalnoTec.Droid.Services
         /// <summary>
         /// Save take-my-meds notification into shared preferences
         /// </summary>
-        private static void SaveTakeMyMedsNotifications(Context context, JSONArray o)
+        private static void SaveTakeMyMedsNotifications(Context context, JSONArray notifications)
         {
             // Overwrites the whole list, so callers must pass every reminder, not only the changed
             // one.
-            Preferences.GetInstance(context).SaveStringPreference(SP_NOTIFICATION, o.ToString());
+            Preferences.GetInstance(context).SaveStringPreference(SP_NOTIFICATION, notifications.ToString());
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace JalnoTec.Droid.Services
         /// Turns every full-screen alarm into a plain notification. Reminders with no alert type
         /// (-1) are left alone.
         /// </summary>
-        internal static void TakeMyMeds_changeFullScreenAlarmToNotification(MainActivity context)
+        internal static void TakeMyMeds_ChangeFullScreenAlarmToNotification(MainActivity context)
         {
             try
             {
@@ -512,9 +512,9 @@ namespace JalnoTec.Droid.Services
                         // "PM", which becomes 19:05. "12:00AM" becomes 00:00.
                         hour = int.Parse(timeParts[0]);
                         min = int.Parse(timeParts[1].Substring(0, 2));
-                        String setType = timeParts[1].Substring(2);
-                        if (setType.Equals("PM") && hour < 12) hour += 12;
-                        else if (setType.Equals("AM") && hour == 12) hour = 0;
+                        String amPm = timeParts[1].Substring(2);
+                        if (amPm.Equals("PM") && hour < 12) hour += 12;
+                        else if (amPm.Equals("AM") && hour == 12) hour = 0;
 
                         // Create alarm
                         var alarmPending = CreatePendingIntent(context, id, label, time, medsLabels, sound, type, privacy);
@@ -535,10 +535,10 @@ namespace JalnoTec.Droid.Services
                         // Monthly
                         if (repeat == 2)
                         {
-                            int maxWeek = calendar.GetActualMaximum(CalendarField.DayOfMonth);
+                            int daysInMonth = calendar.GetActualMaximum(CalendarField.DayOfMonth);
                             // The day is clamped to the month's length. Example: day 31 in April
                             // fires on the 30th.
-                            calendar.Set(CalendarField.DayOfMonth, weekday > maxWeek ? maxWeek : weekday);
+                            calendar.Set(CalendarField.DayOfMonth, weekday > daysInMonth ? daysInMonth : weekday);
                         }
 
                         // Yearly
@@ -549,8 +549,8 @@ namespace JalnoTec.Droid.Services
                             // clamp uses the right month.
                             calendar.Set(CalendarField.DayOfMonth, 1); // on the 31st, April would overflow into May
                             calendar.Set(CalendarField.Month, month);
-                            int maxMonth = calendar.GetActualMaximum(CalendarField.DayOfMonth);
-                            calendar.Set(CalendarField.DayOfMonth, weekday > maxMonth ? maxMonth : weekday);
+                            int daysInMonth = calendar.GetActualMaximum(CalendarField.DayOfMonth);
+                            calendar.Set(CalendarField.DayOfMonth, weekday > daysInMonth ? daysInMonth : weekday);
                         }
 
                         // Every n days
@@ -562,9 +562,9 @@ namespace JalnoTec.Droid.Services
                             {
                                 // The date goes through a "dd/MM/yyyy" string into a Java Date. A
                                 // missing or unreadable date leaves it null.
-                                var _date = Convert.ToDateTime(alert.OptString(N_DAYS_START_DATE)).ToString("dd/MM/yyyy");
-                                DateFormat _dateFormat = new SimpleDateFormat("dd/MM/yyyy");
-                                date = _dateFormat.Parse(_date);
+                                var startDateText = Convert.ToDateTime(alert.OptString(N_DAYS_START_DATE)).ToString("dd/MM/yyyy");
+                                DateFormat dateFormat = new SimpleDateFormat("dd/MM/yyyy");
+                                date = dateFormat.Parse(startDateText);
                                 
                             }
                             catch (Java.Text.ParseException e)
@@ -582,7 +582,7 @@ namespace JalnoTec.Droid.Services
                                 startCalendar.Time = date;
                                 startCalendar.Set(CalendarField.HourOfDay, hour);
                                 startCalendar.Set(CalendarField.Minute, min);
-                                startCalendar.Set(CalendarField.Second, 00);
+                                startCalendar.Set(CalendarField.Second, 0);
                             }
             
 
@@ -654,8 +654,8 @@ namespace JalnoTec.Droid.Services
                             else if (repeat == 2)
                             {
                                 calendar.Add(CalendarField.Month, 1);
-                                int maxWeek = calendar.GetActualMaximum(CalendarField.DayOfMonth);
-                                calendar.Set(CalendarField.DayOfMonth, weekday > maxWeek ? maxWeek : weekday);
+                                int daysInMonth = calendar.GetActualMaximum(CalendarField.DayOfMonth);
+                                calendar.Set(CalendarField.DayOfMonth, weekday > daysInMonth ? daysInMonth : weekday);
                             }
                             else if (repeat == 3) calendar.Add(CalendarField.Year, 1);
                             else if (repeat == 4)
@@ -680,7 +680,7 @@ namespace JalnoTec.Droid.Services
                         {
                             alarm.SetExactAndAllowWhileIdle(AlarmType.RtcWakeup, calendar.TimeInMillis, alarmPending);
                         }
-                        else if ((int)Build.VERSION.SdkInt >= 19)
+                        else if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                         {
                             alarm.SetExact(AlarmType.RtcWakeup, calendar.TimeInMillis, alarmPending);
                         }

@@ -59,14 +59,14 @@ namespace JalnoTec.Droid.Services
                 {
                     var resources = Resources;
 
-                    var tempIntent = new Intent(ApplicationContext, typeof(MainActivity));
-                    tempIntent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
-                    tempIntent.PutExtra("set_tab", "TAKEMYMEDS");
-                    tempIntent.PutExtra("notification_id", intent.Extras.GetInt(TakeMyMeds.ID));
+                    var tapIntent = new Intent(ApplicationContext, typeof(MainActivity));
+                    tapIntent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
+                    tapIntent.PutExtra("set_tab", "TAKEMYMEDS");
+                    tapIntent.PutExtra("notification_id", intent.Extras.GetInt(TakeMyMeds.ID));
 
                     // The current time is the request code, and OneShot is set, so each tap intent
                     // is separate and carries its own notification id.
-                    var contentIntentTemp = PendingIntent.GetActivity(ApplicationContext, (int)Java.Lang.JavaSystem.CurrentTimeMillis(), tempIntent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
+                    var contentIntent = PendingIntent.GetActivity(ApplicationContext, (int)Java.Lang.JavaSystem.CurrentTimeMillis(), tapIntent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
                     var currentId = intent.Extras.GetInt(TakeMyMeds.ID);
                     var label = intent.Extras.GetString(TakeMyMeds.LABEL);
@@ -75,7 +75,7 @@ namespace JalnoTec.Droid.Services
                     var medsLabels = intent.Extras.GetString(TakeMyMeds.MEDS_LABELS)?.Replace("null","");
                     // Meds are joined with "###", and each entry keeps the text after its first
                     // ':' as the line shown.
-                    string[] medsIds = medsLabels != null && !medsLabels.Equals("") ? Regex.Split(medsLabels, "###") : null;
+                    string[] medsEntries = medsLabels != null && !medsLabels.Equals("") ? Regex.Split(medsLabels, "###") : null;
 
                     int alert = TakeMyMeds.TakeMyMeds_LoadAlert(ApplicationContext) ? 1 : 0;
                     int isPrivacy = TakeMyMeds.TakeMyMeds_LoadPrivacyMode(ApplicationContext) ? 1 : 0;
@@ -86,11 +86,11 @@ namespace JalnoTec.Droid.Services
                     // resource with the postfix is used.
                     if (resources.GetString(Resource.String.appName).Equals("jalnotec", System.StringComparison.OrdinalIgnoreCase))
                     {
-                        msg = string.Format("JalnoTec" + ": Medication doses due", new object[0]);
+                        msg = "JalnoTec: Medication doses due";
                     }
                     else
                     {
-                        msg = string.Format(resources.GetString(Resource.String.appName_AutoPostfix) + ": Medication doses due", new object[0]);
+                        msg = resources.GetString(Resource.String.appName_AutoPostfix) + ": Medication doses due";
                     }
 
                     var logo = Utilities.LoadBitmapSafety(Resources.GetIdentifier(GetString(Resource.String.app_icon),  "drawable", PackageName), Application.Context);
@@ -100,7 +100,7 @@ namespace JalnoTec.Droid.Services
 
                     // Android 8 and later need a channel. Creating an existing channel again has
                     // no effect, so this can run on every alert.
-                    if ((int) Build.VERSION.SdkInt >= (int) BuildVersionCodes.O)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                     {
                         // A channel's sound is fixed when it is first made, and it overrides the
                         // builder's, so with the sound setting off the silent channel is used.
@@ -114,7 +114,7 @@ namespace JalnoTec.Droid.Services
                         notificationManager.CreateNotificationChannel(notificationChannel);
 
                         builder = new NotificationCompat.Builder(this, id)
-                            .SetContentIntent(contentIntentTemp)
+                            .SetContentIntent(contentIntent)
                             .SetLargeIcon(logo)
                             .SetSmallIcon(Resources.GetIdentifier(GetString(Resource.String.media_icon_angular), "drawable", PackageName))
                             .SetContentTitle(Utilities.UnescapeXML(label))
@@ -124,7 +124,7 @@ namespace JalnoTec.Droid.Services
                     else
                     {
                         builder = new NotificationCompat.Builder(this, "Jalnotec")
-                            .SetContentIntent(contentIntentTemp)
+                            .SetContentIntent(contentIntent)
                             .SetLargeIcon(logo)
                             .SetSmallIcon(Resources.GetIdentifier(GetString(Resource.String.media_icon_angular), "drawable", PackageName))
                             .SetContentTitle(Utilities.UnescapeXML(label))
@@ -135,22 +135,22 @@ namespace JalnoTec.Droid.Services
 
 
                     // Medicines Summary
-                    if (isPrivacy == 0 && medsIds != null)
+                    if (isPrivacy == 0 && medsEntries != null)
                     {
                         var style = new NotificationCompat.InboxStyle();
                         style.SetBigContentTitle("Your medication doses");
 
-                        for (var i = 0; i < medsIds.Length; i++)
+                        for (var i = 0; i < medsEntries.Length; i++)
                         {
-                           style.AddLine(Utilities.UnescapeXML(medsIds[i].Substring(medsIds[i].IndexOf(":")+1)));
+                           style.AddLine(Utilities.UnescapeXML(medsEntries[i].Substring(medsEntries[i].IndexOf(":")+1)));
                         }
 
                         builder.SetStyle(style);
                     }
 
-                    if (medsIds != null)
+                    if (medsEntries != null)
                     {
-                        builder.SetContentInfo(Convert.ToString(medsIds.Length));
+                        builder.SetContentInfo(Convert.ToString(medsEntries.Length));
                     }
 
                     var audio = (AudioManager)GetSystemService(AudioService);

@@ -12,8 +12,7 @@ namespace JalnoTec.Droid.Services
             Account account = GetAccount(accountManager);
             if (account == null)
                 return null;
-            string email = account.Name;
-            return email;
+            return account.Name;
         }
 
         private static Account GetAccount(AccountManager accountManager)

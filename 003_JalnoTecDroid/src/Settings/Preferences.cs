@@ -14,7 +14,7 @@ namespace JalnoTec.Droid.Settings
         private static Preferences prefs = null;
         private static string NAME = "JalnoTecPreferences";
 
-        private Context ms;
+        private Context context;
 
         public Preferences()
         {
@@ -30,61 +30,61 @@ namespace JalnoTec.Droid.Settings
             }
             return prefs;
         }
-        private Preferences(Context pMS)
+        private Preferences(Context context)
         {
-            ms = pMS;
+            this.context = context;
         }
 
         public void SaveLongPreference(string key, long value)
         {
-            ISharedPreferencesEditor editor = ms.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
+            ISharedPreferencesEditor editor = context.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
             editor.PutLong(key, value);
             editor.Commit();
         }
         public void SaveIntPreference(string key, int value)
         {
-            ISharedPreferencesEditor editor = ms.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
+            ISharedPreferencesEditor editor = context.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
             editor.PutInt(key, value);
             editor.Commit();
         }
         public void SaveStringPreference(string key, string value)
         {
-            ISharedPreferencesEditor editor = ms.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
+            ISharedPreferencesEditor editor = context.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
             editor.PutString(key, value);
             editor.Commit();
         }
         public void SaveBooleanPreference(string key, bool value)
         {
-            ISharedPreferencesEditor editor = ms.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
+            ISharedPreferencesEditor editor = context.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
             editor.PutBoolean(key, value);
             editor.Commit();
         }
 
         public long LoadLongPreference(string key)
         {
-            ISharedPreferences settings = ms.GetSharedPreferences(NAME, FileCreationMode.Private);
+            ISharedPreferences settings = context.GetSharedPreferences(NAME, FileCreationMode.Private);
             return settings.GetLong(key, 0);
         }
         public int LoadIntPreference(string key)
         {
-            ISharedPreferences settings = ms.GetSharedPreferences(NAME, FileCreationMode.Private);
+            ISharedPreferences settings = context.GetSharedPreferences(NAME, FileCreationMode.Private);
             return settings.GetInt(key, 0);
         }
         public string LoadStringPreference(string key)
         {
-            ISharedPreferences settings = ms.GetSharedPreferences(NAME, FileCreationMode.Private);
+            ISharedPreferences settings = context.GetSharedPreferences(NAME, FileCreationMode.Private);
             // Missing keys read as 0, "" or false, so a stored default cannot be told apart from
             // an absent key.
             return settings.GetString(key, "");
         }
         public bool LoadBooleanPreference(string key)
         {
-            ISharedPreferences settings = ms.GetSharedPreferences(NAME, FileCreationMode.Private);
+            ISharedPreferences settings = context.GetSharedPreferences(NAME, FileCreationMode.Private);
             return settings.GetBoolean(key, false);
         }
         public void SaveStringPreferenceWithEncryption(string key, string value)
         {
-            ISharedPreferencesEditor editor = ms.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
+            ISharedPreferencesEditor editor = context.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
             try
             {
                 // If encryption throws, the key is left unchanged, and the empty edit is still
@@ -100,7 +100,7 @@ namespace JalnoTec.Droid.Settings
         public string LoadStringPreferenceWithDecryption(string key)
         {
             string valueResult = "";
-            ISharedPreferences settings = ms.GetSharedPreferences(NAME, FileCreationMode.Private);
+            ISharedPreferences settings = context.GetSharedPreferences(NAME, FileCreationMode.Private);
             try
             {
                 // A missing key decrypts "". Any decrypt failure is logged and returns "".
@@ -114,7 +114,7 @@ namespace JalnoTec.Droid.Settings
         }
         public void DeleteStringPreference(string key)
         {
-            ISharedPreferencesEditor editor = ms.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
+            ISharedPreferencesEditor editor = context.GetSharedPreferences(NAME, FileCreationMode.Private).Edit();
             editor.Remove(key);
             editor.Commit();
         }

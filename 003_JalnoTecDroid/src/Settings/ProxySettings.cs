@@ -42,13 +42,13 @@ namespace JalnoTec.Droid.Settings
             Java.Lang.Object requestQueue = null;
             // Class.ForName throws ClassNotFoundException when the class does not exist. The null
             // check below does not handle that case; the exception reaches SetProxy's catch.
-            Java.Lang.Class applicationClass = Java.Lang.Class.ForName("android.webkit.Network");
+            Java.Lang.Class networkClass = Java.Lang.Class.ForName("android.webkit.Network");
 
-            if (applicationClass != null)
+            if (networkClass != null)
             {
                 // Looks up getInstance by its declared parameter type, Context, which any
                 // context subclass passes.
-                Java.Lang.Object networkObj = InvokeMethod(applicationClass, "getInstance", new Java.Lang.Object[] { ctx }, Java.Lang.Class.FromType(typeof(Context)));
+                Java.Lang.Object networkObj = InvokeMethod(networkClass, "getInstance", new Java.Lang.Object[] { ctx }, Java.Lang.Class.FromType(typeof(Context)));
                 if (networkObj != null)
                 {
                     requestQueue = GetDeclaredField(networkObj, "mRequestQueue");
@@ -64,9 +64,7 @@ namespace JalnoTec.Droid.Settings
             // Setting Accessible lets private fields be read and written. This throws wherever the
             // runtime blocks that access.
             field.Accessible = true;
-            Java.Lang.Object retVal = field.Get(obj);
-
-            return retVal;
+            return field.Get(obj);
         }
 
         private static Java.Lang.Object InvokeMethod(Java.Lang.Object obj, string methodName, Java.Lang.Object[] param, Java.Lang.Class types)

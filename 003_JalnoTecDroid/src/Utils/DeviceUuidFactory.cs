@@ -30,7 +30,7 @@ namespace JalnoTec.Droid.Utils
         {
             if (uuid == null)
             {
-                ISharedPreferences prefs = context.GetSharedPreferences(PREFS_FILE, 0);
+                ISharedPreferences prefs = context.GetSharedPreferences(PREFS_FILE, FileCreationMode.Private);
                 string id = prefs.GetString(PREFS_DEVICE_ID, null);
 
                 // A stored ID takes precedence over every source below, so the value stays the

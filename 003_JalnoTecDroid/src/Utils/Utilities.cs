@@ -63,29 +63,28 @@ namespace JalnoTec.Droid.Utils
         {
             if (obj == null) { return "null"; }
 
-            string xmlData = "{";
-            PropertyInfo[] dataResp = obj.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public);
-            for (int i = 0; i < dataResp.Length; i++)
+            string json = "{";
+            PropertyInfo[] properties = obj.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public);
+            for (int i = 0; i < properties.Length; i++)
             {
-                PropertyInfo pi = dataResp[i];
+                PropertyInfo pi = properties[i];
                 // The string is exactly "{" only before the first property, so this adds a
                 // separator between properties and never one before the first.
-                if (!"{".Equals(xmlData))
+                if (!"{".Equals(json))
                 {
-                    xmlData += ",";
+                    json += ",";
                 }
 
-                var piName = pi.PropertyType.Name;
                 var value = pi.GetValue(obj);
                 // The switch uses the runtime type of the value, not the declared property type. A
                 // null value has no type name and falls to the default branch, which writes null.
                 // Every array, typed ones such as string[] too, takes the array branch.
-                var piValue = value is System.Array ? "Object[]" : value?.GetType().Name;
-                switch (piValue)
+                var typeName = value is System.Array ? "Object[]" : value?.GetType().Name;
+                switch (typeName)
                 {
                     case "Object[]":
                         {
-                            xmlData += "'" + pi.Name + "': [";
+                            json += "'" + pi.Name + "': [";
                             bool first = true;
                             foreach (var item in (value as System.Array))
                             {
@@ -96,11 +95,11 @@ namespace JalnoTec.Droid.Utils
                                 }
                                 else
                                 {
-                                    xmlData += ",";
+                                    json += ",";
                                 }
-                                xmlData += item is string ? "'" + item + "'" : ConvertObjectToString(item);
+                                json += item is string ? "'" + item + "'" : ConvertObjectToString(item);
                             }
-                            xmlData += "]";
+                            json += "]";
                         }
                         break;
 
@@ -108,7 +107,7 @@ namespace JalnoTec.Droid.Utils
                     // A boxed char reports the type name "Char", so this label never matches and
                     // chars go to the default branch.
                     case "char":
-                        xmlData += "'" + pi.Name + "': '" + value?.ToString() + "'";
+                        json += "'" + pi.Name + "': '" + value?.ToString() + "'";
                         break;
 
                     case "Int32":
@@ -121,22 +120,22 @@ namespace JalnoTec.Droid.Utils
                         // Numbers and dates are written unquoted in the current culture's format.
                         // For example, a Decimal 1.5 comes out as 1,5 under a comma culture, and a
                         // DateTime comes out as bare text.
-                        xmlData += "'" + pi.Name + "': " + value?.ToString() + "";
+                        json += "'" + pi.Name + "': " + value?.ToString() + "";
                         break;
 
                     case "Boolean":
-                        xmlData += "'" + pi.Name + "': " + value.ToString().ToLower();
+                        json += "'" + pi.Name + "': " + value.ToString().ToLower();
                         break;
 
                     default:
-                        xmlData += "'" + pi.Name + "': " + (value == null ? "null" : ConvertObjectToString(value)) + "";
+                        json += "'" + pi.Name + "': " + (value == null ? "null" : ConvertObjectToString(value)) + "";
                         break;
 
                 }
             }
-            xmlData += "}";
+            json += "}";
 
-            return xmlData;
+            return json;
         }
 
         /// <summary>
@@ -155,7 +154,7 @@ namespace JalnoTec.Droid.Utils
                 // half leaves height at 0 and returns the original.
                 for (int y = b.Height - 1; y > b.Height / 2; y--)
                 {
-                    var b1 = true;
+                    var rowIsBlank = true;
                     for (int x = 0; x < b.Width; x++)
                     {
                         var pix = b.GetPixel(x, y);
@@ -168,13 +167,13 @@ namespace JalnoTec.Droid.Utils
                         {
                             if (a > 250)
                             {
-                                b1 = false;
+                                rowIsBlank = false;
                                 break;
                             }
                         }
                     }
 
-                    if (!b1)
+                    if (!rowIsBlank)
                     {
                         height = y;
                         break;
@@ -309,14 +308,14 @@ namespace JalnoTec.Droid.Utils
             // The low four bits of ScreenLayout hold the size class: 1 small, 2 normal, 3 large, 4
             // xlarge. Small scales to 0.75 and large to 1.5. Xlarge and normal both get 1 on this
             // non-tablet path.
-            bool n = ((int)context.Resources.Configuration.ScreenLayout
+            bool isSmall = ((int)context.Resources.Configuration.ScreenLayout
                    & 0xF) == 1;
             if (((int)context.Resources.Configuration.ScreenLayout
                  & 0xF) == 3)
             {
                 return 1.5f;
             }
-            if (n)
+            if (isSmall)
             {
                 return 0.75f;
             }
@@ -328,15 +327,15 @@ namespace JalnoTec.Droid.Utils
         /// </summary>
         public static float GetTabletScale(Context context)
         {
-            // On this path only xlarge, value 4, is scaled up. The normal flag below is computed
+            // On this path only xlarge, value 4, is scaled up. The large flag below is computed
             // but never affects the result.
-            bool large = ((int)context.Resources.Configuration.ScreenLayout
+            bool isXLarge = ((int)context.Resources.Configuration.ScreenLayout
                     & 0xF) == 4;
 
-            bool normal = ((int)context.Resources.Configuration.ScreenLayout
+            bool isLarge = ((int)context.Resources.Configuration.ScreenLayout
                    & 0xF) == 3;
 
-            if (large)
+            if (isXLarge)
             {
                 return 1.5f;
             }
@@ -445,8 +444,8 @@ namespace JalnoTec.Droid.Utils
 
             try
             {
-                var f = new ExifInterface(Uri.Parse(imagePath).Path);
-                var orientation = f.GetAttributeInt(ExifInterface.TagOrientation, (int)Android.Media.Orientation.Normal);
+                var exif = new ExifInterface(Uri.Parse(imagePath).Path);
+                var orientation = exif.GetAttributeInt(ExifInterface.TagOrientation, (int)Android.Media.Orientation.Normal);
 
                 switch (orientation)
                 {
@@ -542,9 +541,7 @@ namespace JalnoTec.Droid.Utils
         public static string GetBrand()
         {
             // Needs MainActivity.context to be set before this is called.
-            Context c = MainActivity.context;
-
-            return c.Resources.GetString(JalnoTec.Droid.Resource.String.brand);
+            return MainActivity.context.Resources.GetString(JalnoTec.Droid.Resource.String.brand);
         }
 
         /// <summary>
@@ -772,12 +769,12 @@ namespace JalnoTec.Droid.Utils
         public static void LikeUsOnFacebook()
         {
             string whitelabelName = Utilities.GetBrand().ToLower();
-            string pContext = Global.AppStateSettings.whiteLabelName;
+            string stateWhiteLabelName = Global.AppStateSettings.whiteLabelName;
 
             // For the zentevex brand, the white-label name from app state chooses the page.
-            if (whitelabelName == "zentevex" && !string.IsNullOrEmpty(pContext))
+            if (whitelabelName == "zentevex" && !string.IsNullOrEmpty(stateWhiteLabelName))
             {
-                whitelabelName = pContext;
+                whitelabelName = stateWhiteLabelName;
             }
 
             string facebookId;
@@ -948,8 +945,7 @@ namespace JalnoTec.Droid.Utils
                 INode child = childNodes.Item(i);
                 if (child.NodeType == TextNodeType)
                 {
-                    returnValue = child.NodeValue;
-                    return returnValue;
+                    return child.NodeValue;
                 }
             }
             return "";
