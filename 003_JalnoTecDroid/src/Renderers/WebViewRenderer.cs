@@ -61,13 +61,13 @@ namespace JalnoTec.Droid.Renderers
             WrapperWebView.Settings.DomStorageEnabled = true;
             WrapperWebView.Settings.TextZoom = 105;
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 WrapperWebView.Settings.MixedContentMode = MixedContentHandling.CompatibilityMode;
 
             if (Utilities.IsTablet(context))
                 WrapperWebView.Settings.UseWideViewPort = true;
 
-            if ((int)Build.VERSION.SdkInt >= 19 && Core.Constants.Constants.BUILD_CONFIGURATION == "Debug")
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat && Core.Constants.Constants.BUILD_CONFIGURATION == "Debug")
                 Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
 
 

@@ -36,7 +36,7 @@ namespace JalnoTec.Droid.Views
 
         private ImageView tabletLogoImageView;
 
-        private bool KeyboardOpened = false;
+        private bool isKeyboardOpen = false;
 
         #region Layout Controls
         public void InitializeLayout()
@@ -48,10 +48,10 @@ namespace JalnoTec.Droid.Views
             mainActivity.SetContentView(Resource.Layout.JalnoTecMainActivityWebLayout);
             mainActivity.GlobalWrapperLayout = mainActivity.FindViewById<FrameLayout>(Resource.Id.menu_view_details);
             mainActivity.GlobalWrapperLayout.SetBackgroundColor(Color.Rgb(197, 197, 197));
-            SurfaceView surface1 = new SurfaceView(mainActivity);
+            SurfaceView surface = new SurfaceView(mainActivity);
             // A zero-size SurfaceView added to the wrapper; it is never shown at visible size.
-            surface1.LayoutParameters = new ViewGroup.LayoutParams(0, 0);
-            mainActivity.GlobalWrapperLayout.AddView(surface1);
+            surface.LayoutParameters = new ViewGroup.LayoutParams(0, 0);
+            mainActivity.GlobalWrapperLayout.AddView(surface);
             mainActivity.horizontalContainer = new LinearLayout(mainActivity);
             LinearLayout.LayoutParams hLayoutParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
             mainActivity.horizontalContainer.LayoutParameters = hLayoutParams;
@@ -85,9 +85,9 @@ namespace JalnoTec.Droid.Views
                         // Posts to the web view only on a change of state, because GlobalLayout
                         // fires on every layout pass and would otherwise repeat the same
                         // notification.
-                        if (keyboardOpened && !KeyboardOpened || (!keyboardOpened && KeyboardOpened))
+                        if (keyboardOpened && !isKeyboardOpen || (!keyboardOpened && isKeyboardOpen))
                         {
-                            this.KeyboardOpened = keyboardOpened;
+                            this.isKeyboardOpen = keyboardOpened;
                             mainActivity.PostNotificationToWebView("KeyboardAction", new Wrapper<bool>(keyboardOpened));
                         }
 
@@ -114,11 +114,11 @@ namespace JalnoTec.Droid.Views
             FrameLayout.LayoutParams logoLayoutParams = new FrameLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
 
 
-            int dpAs5 = Utilities.DipsToPx(10, mainActivity);
-            int dpAs2 = Utilities.DipsToPx((int)(2 * Utilities.GetScale(true)), mainActivity);
+            int logoLeftMargin = Utilities.DipsToPx(10, mainActivity);
+            int logoTopMargin = Utilities.DipsToPx((int)(2 * Utilities.GetScale(true)), mainActivity);
 
-            logoLayoutParams.LeftMargin = dpAs5;
-            logoLayoutParams.TopMargin = dpAs2;
+            logoLayoutParams.LeftMargin = logoLeftMargin;
+            logoLayoutParams.TopMargin = logoTopMargin;
 
             // Left aligned, vertically centered
             logoLayoutParams.Gravity = GravityFlags.Left | GravityFlags.CenterVertical;
@@ -159,7 +159,7 @@ namespace JalnoTec.Droid.Views
             WhiteLabel whiteLabel = new WhiteLabel(mainActivity);
             whiteLabel.RetrieveWhiteLabelProperty(whiteLabelName,mainActivity.Resources.GetString(Resource.String.courier));
          
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // PostAtTime with the current uptime runs the status bar change on the handler's
                 // next turn, after RetrieveWhiteLabelProperty has set StatusBarColor.
@@ -280,10 +280,10 @@ namespace JalnoTec.Droid.Views
             // Physical inches are pixels divided by dpi per axis. Example: 1200 by 1920 pixels at
             // 240 dpi gives 5 by 8 inches, about 9.4 inches diagonal, so the device counts as a
             // tablet.
-            float yInches = ((float)mMetrics.WidthPixels) / mMetrics.Xdpi;
-            float xInches = ((float)mMetrics.HeightPixels) / mMetrics.Ydpi;
+            float widthInches = ((float)mMetrics.WidthPixels) / mMetrics.Xdpi;
+            float heightInches = ((float)mMetrics.HeightPixels) / mMetrics.Ydpi;
 
-            double diagonalInches = Java.Lang.Math.Sqrt(Java.Lang.Math.Pow(yInches, 2) + Java.Lang.Math.Pow(xInches, 2));
+            double diagonalInches = Java.Lang.Math.Sqrt(Java.Lang.Math.Pow(widthInches, 2) + Java.Lang.Math.Pow(heightInches, 2));
             if (diagonalInches >= 7)
             {
                 isTablet = true;

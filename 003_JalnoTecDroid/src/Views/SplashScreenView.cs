@@ -76,7 +76,7 @@ namespace JalnoTec.Droid.Views
                 WhiteLabelName = "jalnotec";
             }
 
-            var color_wlName = WhiteLabelName ?? "";
+            var splashBrandName = WhiteLabelName ?? "";
 
             // White is the default colour for the loading bar. Only melvenor, zentemex and gallenia
             // override it, because their background is light or needs a brand accent.
@@ -217,21 +217,21 @@ namespace JalnoTec.Droid.Views
                     // Only the resource lookup name is reset here; WhiteLabelName keeps the
                     // unknown value. That unknown value is still used for the "poweredbyjalnotec_"
                     // lookup in InitializeSplashScreenFinalFrame.
-                    color_wlName = "jalnotec";
+                    splashBrandName = "jalnotec";
                     mainActivity.flSplashScreenFinalFrame.SetBackgroundColor(new Color(ContextCompat.GetColor(mainActivity, Resource.Color.background_jalnotec)));
                     break;
             }
 
             // GetIdentifier returns 0 when no drawable has this name. Unknown brands fall back to
             // the jalnotec image, so the splash always has a logo to draw.
-            var identifi = mainActivity.Resources.GetIdentifier(color_wlName + "_splash_screen_loading", "drawable", mainActivity.PackageName);
-            if (identifi == 0)
+            var splashDrawableId = mainActivity.Resources.GetIdentifier(splashBrandName + "_splash_screen_loading", "drawable", mainActivity.PackageName);
+            if (splashDrawableId == 0)
             {
-                identifi = mainActivity.Resources.GetIdentifier("jalnotec_splash_screen_loading", "drawable", mainActivity.PackageName);
+                splashDrawableId = mainActivity.Resources.GetIdentifier("jalnotec_splash_screen_loading", "drawable", mainActivity.PackageName);
             }
             // The cast assumes the chosen loading drawable is a bitmap. If it is a vector or an
             // XML drawable, this line throws.
-            Bitmap srcBitmap = ((BitmapDrawable)ContextCompat.GetDrawable(mainActivity, identifi)).Bitmap;
+            Bitmap srcBitmap = ((BitmapDrawable)ContextCompat.GetDrawable(mainActivity, splashDrawableId)).Bitmap;
             // The bitmap is 78% of the screen width and the full screen height, and it becomes the
             // background of an ImageView that wraps its width. For example, a 1080x2340 screen
             // gives an 842x2340 canvas. The ImageView is centred, so the logo sits in the middle
@@ -253,7 +253,7 @@ namespace JalnoTec.Droid.Views
         /// Returns the system navigation bar height in pixels, or 0 when the platform has no such
         /// dimension. This value may be non-zero even when no navigation bar is shown.
         /// </summary>
-        private int GetNavigaionHeight()
+        private int GetNavigationBarHeight()
         {
             var resourceId = mainActivity.Resources.GetIdentifier("navigation_bar_height", "dimen", "android");
             if (resourceId > 0)
@@ -264,19 +264,19 @@ namespace JalnoTec.Droid.Views
         }
 
         /// <summary>
-        /// Scales the bitmap by newWidth divided by its width. When require is true, the height
-        /// uses the same factor, so the aspect ratio is kept and newHeight is ignored. When require
-        /// is false, each axis scales on its own. For example, resizing 200x100 to 100 wide with
-        /// require set gives 100x50.
+        /// Scales the bitmap by newWidth divided by its width. When keepAspectRatio is true, the
+        /// height uses the same factor, so the aspect ratio is kept and newHeight is ignored. When
+        /// keepAspectRatio is false, each axis scales on its own. For example, resizing 200x100 to
+        /// 100 wide with keepAspectRatio set gives 100x50.
         /// </summary>
-        public static Bitmap ResizedBitmap(Bitmap bm, int newWidth, int newHeight, bool require = true)
+        public static Bitmap ResizedBitmap(Bitmap bm, int newWidth, int newHeight, bool keepAspectRatio = true)
         {
             var width = bm.Width;
             var height = bm.Height;
-            var middle = (float)newWidth / width;
-            var middle2 = (float)newHeight / height;
+            var scaleX = (float)newWidth / width;
+            var scaleY = (float)newHeight / height;
             var matrix = new Matrix();
-            matrix.PostScale(middle, require ? middle : middle2);
+            matrix.PostScale(scaleX, keepAspectRatio ? scaleX : scaleY);
             return Bitmap.CreateBitmap(bm, 0, 0, width, height, matrix, false);
         }
 
@@ -341,7 +341,7 @@ namespace JalnoTec.Droid.Views
             // The badge's top edge sits at 90% of the screen height, minus 100px, minus the notch
             // correction and minus the navigation bar height. For example, 2340*0.9 - 100 - 0 -
             // 126 gives 1880.
-            poweredbyLayoutParams.TopMargin = (int)(AppStateSettings.SCREEN_HEIGHT * 0.9d - 100 - handleHeightOnNotch - GetNavigaionHeight());
+            poweredbyLayoutParams.TopMargin = (int)(AppStateSettings.SCREEN_HEIGHT * 0.9d - 100 - handleHeightOnNotch - GetNavigationBarHeight());
             mainActivity.flSplashScreenFinalFrame.AddView(new ImageView(mainActivity) { LayoutParameters = poweredbyLayoutParams, Background = poweredbyDrawable });
             // The loading bar is added last so that it draws above the logo and the badge.
             mainActivity.flSplashScreenFinalFrame.AddView(progressBar);
@@ -363,8 +363,8 @@ namespace JalnoTec.Droid.Views
         /// </summary>
         public void CheckRegion()
         {
-            var appName = mainActivity.Resources.GetString(JalnoTec.Droid.Resource.String.app_brand);
-            switch (appName)
+            var appBrand = mainActivity.Resources.GetString(JalnoTec.Droid.Resource.String.app_brand);
+            switch (appBrand)
             {
                 case "au":
                     Region.SetSelectedRegion("au");
@@ -477,8 +477,8 @@ namespace JalnoTec.Droid.Views
             {
                 mainActivity.WrapperWebView.Visibility = ViewStates.Visible;
                 mainActivity.WrapperWebView.BringToFront();
-                var rr = mainActivity.flMain.FindViewById(Resource.Id.fl_splashscreen_final_frame);
-                mainActivity.flMain.RemoveView(rr);
+                var splashFrame = mainActivity.flMain.FindViewById(Resource.Id.fl_splashscreen_final_frame);
+                mainActivity.flMain.RemoveView(splashFrame);
                 mainActivity.flMain.Invalidate();
                 LocationServices.RetrieveLocationByIPAddress(MainActivity.context);
             }, SystemClock.UptimeMillis());
@@ -523,7 +523,7 @@ namespace JalnoTec.Droid.Views
             {
                 // SetCancelable(false) and the key listener keep the user from dismissing the
                 // dialog. The only way on is the store button.
-                new AlertDialog.Builder(MainActivity.context).SetTitle("Update Required").SetMessage("This version of " + mainActivity.Resources.GetString(Resource.String.app_name) + " is no-longer supported. Please update " + mainActivity.Resources.GetString(Resource.String.app_name) + " in Google Play to continue.").SetPositiveButton("Continue to Google Play", new System.EventHandler<DialogClickEventArgs>(ContinueToGoglePlayAction)).SetOnKeyListener((IDialogInterfaceOnKeyListener)new DialogOnKeyListener(mainActivity)).SetCancelable(false).Show();
+                new AlertDialog.Builder(MainActivity.context).SetTitle("Update Required").SetMessage("This version of " + mainActivity.Resources.GetString(Resource.String.app_name) + " is no-longer supported. Please update " + mainActivity.Resources.GetString(Resource.String.app_name) + " in Google Play to continue.").SetPositiveButton("Continue to Google Play", new System.EventHandler<DialogClickEventArgs>(ContinueToGooglePlayAction)).SetOnKeyListener(new DialogOnKeyListener(mainActivity)).SetCancelable(false).Show();
             }
             else
             {
@@ -531,7 +531,7 @@ namespace JalnoTec.Droid.Views
             }
         }
 
-        void ContinueToGoglePlayAction(object sender, DialogClickEventArgs e)
+        void ContinueToGooglePlayAction(object sender, DialogClickEventArgs e)
         {
             Android.Net.Uri uri = Android.Net.Uri.Parse("market://details?id=" + MainActivity.context.PackageName);
             Intent gotoMarket = new Intent(Intent.ActionView, uri);
