@@ -79,7 +79,7 @@ namespace JalnoTec.Droid
             
             base.AttachBaseContext(context.CreateConfigurationContext(overriddenConfiguration));
         }
-        public void SetKeybroadType(Android.Content.Context context, bool isNative)
+        public void SetKeyboardType(Android.Content.Context context, bool isNative)
         {
             Android.App.Activity activity = (Android.App.Activity)context;
             
@@ -124,15 +124,15 @@ namespace JalnoTec.Droid
             layoutScreen = new LayoutScreen(this);
             catalogueView = new CatalogueView(this);
 
-            SetKeybroadType(this, false);
+            SetKeyboardType(this, false);
 
             OfflinePackage.GetConfigStatusEvent += configStatusHandler = delegate (object status, string message)
             {
                 string appName = this.Resources.GetString(Resource.String.alertstrAppName);
                 if (status != null)
                 {
-                    bool flag;
-                    if (bool.TryParse(status.ToString(), out flag) && !flag)
+                    bool isSupported;
+                    if (bool.TryParse(status.ToString(), out isSupported) && !isSupported)
                     {
                         string messageToDisplay = message ?? "This version of " + appName + " is no-longer supported. Please update " + appName + " in Google Play to continue.";
                         new AlertDialog.Builder(context).SetTitle("Update Required").SetMessage(messageToDisplay).SetNegativeButton("Continue to Google Play", delegate (object dialog, DialogClickEventArgs which)
@@ -181,7 +181,7 @@ namespace JalnoTec.Droid
             Core.Constants.Global.AppStateSettings.whiteLabelName = Preferences.GetInstance(this).LoadStringPreference("whiteLabelName");
             catalogueView.DeleteCatalogue();
 
-            mgr = (KeyguardManager)this.GetSystemService("keyguard");
+            keyguardManager = (KeyguardManager)this.GetSystemService("keyguard");
             InitGlobalLayout(false);
 
             MedLogger.I("onCreate Configuration", "Config: " + this.Resources.Configuration.ToString());
@@ -458,7 +458,7 @@ namespace JalnoTec.Droid
                 string[] args = Regex.Split(action, "\\|\\|\\|\\|\\|\\|");
                 if (args.Length != 0)
                 {
-                    string commonId = args[0];
+                    string actionName = args[0];
                     string actionId = "";
                     string jsonString = "";
 
@@ -471,18 +471,18 @@ namespace JalnoTec.Droid
                         jsonString = args[2];
                     }
 
-                    if (commonDict == null)
+                    if (pendingActionIds == null)
                     {
-                        commonDict = new Dictionary<string, string>();
+                        pendingActionIds = new Dictionary<string, string>();
                     }
-                    commonDict.AddOrUpdate(commonId, actionId);
+                    pendingActionIds.AddOrUpdate(actionName, actionId);
                     
-                    if (commonId.Equals("LoginUsingLegacyCredential", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("LoginUsingLegacyCredential", StringComparison.OrdinalIgnoreCase))
                     {
                         string memberId = Preferences.GetInstance(this.ApplicationContext).LoadStringPreference("rememberUser");
-                        string commonword = Preferences.GetInstance(this.ApplicationContext).LoadStringPreferenceWithDecryption("MemberPassword");
+                        string memberPassword = Preferences.GetInstance(this.ApplicationContext).LoadStringPreferenceWithDecryption("MemberPassword");
 
-                        if (string.IsNullOrEmpty(memberId) && string.IsNullOrEmpty(commonword))
+                        if (string.IsNullOrEmpty(memberId) && string.IsNullOrEmpty(memberPassword))
                         {
                             PostActionToWebView("LoginUsingLegacyCredential", new { }, null);
                         }
@@ -490,7 +490,7 @@ namespace JalnoTec.Droid
                         {
                             isUpgradedFromVersion5 = true;
                             RestService instanceRestService = new RestService();
-                            HttpResponseMessage response = instanceRestService.DecryptLegacyCredentialAsync(new { member_no = memberId, commonword = commonword }).Result;
+                            HttpResponseMessage response = instanceRestService.DecryptLegacyCredentialAsync(new { member_no = memberId, commonword = memberPassword }).Result;
                             if (response.StatusCode == HttpStatusCode.OK)
                             {
                                 string responseContent = response.Content.ReadAsStringAsync().Result;
@@ -513,33 +513,33 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.StartsWith("BiometricUnlock", StringComparison.OrdinalIgnoreCase) || commonId.StartsWith("PinUnlock", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.StartsWith("BiometricUnlock", StringComparison.OrdinalIgnoreCase) || actionName.StartsWith("PinUnlock", StringComparison.OrdinalIgnoreCase))
                     {
-                        biometricService.HandleBiometricAction(commonId, jsonString);
+                        biometricService.HandleBiometricAction(actionName, jsonString);
                         return;
                     }
 
-                    if (commonId.Equals("DisableScroll", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("DisableScroll", StringComparison.OrdinalIgnoreCase))
                     {
                         WrapperWebView.DisableUserScroll();
                         return;
                     }
 
-                    if (commonId.Equals("DisableTouch", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("DisableTouch", StringComparison.OrdinalIgnoreCase))
                     {
                         Core.Constants.Global.AppStateSettings.USER_INTERACTION_ENABLED = false;
                         WrapperWebView.DisableUserInteraction();
                         return;
                     }
 
-                    if (commonId.Equals("EnableTouch", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("EnableTouch", StringComparison.OrdinalIgnoreCase))
                     {
                         Core.Constants.Global.AppStateSettings.USER_INTERACTION_ENABLED = true;
                         WrapperWebView.EnableUserInteraction();
                         return;
                     }
 
-                    if (commonId.Equals("UpdateScreen", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("UpdateScreen", StringComparison.OrdinalIgnoreCase))
                     {
                         if (jsonString.StartsWith("/"))
                         {
@@ -549,19 +549,19 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("ForceCloseVideoPlayer", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ForceCloseVideoPlayer", StringComparison.OrdinalIgnoreCase))
                     {
                         layoutScreen.ForceCloseVideoPlayer();
                         return;
                     }
 
-                    if (commonId.Equals("PlayVideo", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("PlayVideo", StringComparison.OrdinalIgnoreCase))
                     {
                         layoutScreen.StartVideoPlayer(jsonString);
                         return;
                     }
 
-                    if (commonId.Equals("PlayTakeTheTourVideo", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("PlayTakeTheTourVideo", StringComparison.OrdinalIgnoreCase))
                     {
                         Intent videoIntent = new Intent();
                         videoIntent.SetAction(Intent.ActionView);
@@ -571,7 +571,7 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("PlayTipsTricksVideo", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("PlayTipsTricksVideo", StringComparison.OrdinalIgnoreCase))
                     {
                         Intent videoIntent = new Intent();
                         videoIntent.SetAction(Intent.ActionView);
@@ -581,7 +581,7 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("WebViewReady", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("WebViewReady", StringComparison.OrdinalIgnoreCase))
                     {
                         LocationServices.UpdateLocationStatus(this);
 
@@ -615,7 +615,7 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("SaveLoginCredentials", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SaveLoginCredentials", StringComparison.OrdinalIgnoreCase))
                     {
                         LoginRequestModel model = JsonConvert.DeserializeObject<LoginRequestModel>(jsonString);
                         Preferences.GetInstance(this.ApplicationContext).SaveBooleanPreference("AutoLoginOn", model.AutoLogin);
@@ -628,10 +628,9 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("RemoveSavedCredentials", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("RemoveSavedCredentials", StringComparison.OrdinalIgnoreCase))
                     {
-                        string notiService = Context.NotificationService;
-                        NotificationManager nMgr = (NotificationManager)this.GetSystemService(notiService);
+                        NotificationManager nMgr = (NotificationManager)this.GetSystemService(Context.NotificationService);
                         nMgr.CancelAll();
 
                         Preferences.GetInstance(this.ApplicationContext).SaveBooleanPreference("AutoLoginOn", false);
@@ -640,7 +639,7 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("LogOut", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("LogOut", StringComparison.OrdinalIgnoreCase))
                     {
                         Core.Constants.Global.AppStateSettings.ActiveUser = "";
                         this.caregivers = null;
@@ -657,7 +656,7 @@ namespace JalnoTec.Droid
                         db.DeleteGroup(AppConfiguration.OfflineMode.Group.Api);
                     }
 
-                    if (commonId.Equals("SaveCacheLocal", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SaveCacheLocal", StringComparison.OrdinalIgnoreCase))
                     {
                         // Remove Older data
                         Preferences.GetInstance(this).DeleteStringPreference("isAgreedPolicy");
@@ -666,13 +665,13 @@ namespace JalnoTec.Droid
                         Preferences.GetInstance(this).SaveBooleanPreference("isAgreedPolicy", true);
                     }
 
-                    if (commonId.Equals("SaveMemberActivationCodeToDevice", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SaveMemberActivationCodeToDevice", StringComparison.OrdinalIgnoreCase))
                     {
                         // Save member_activation_code to share with intent (Barcode Scanner)
                         Preferences.GetInstance(this.ApplicationContext).SaveStringPreference("MemberActivationCode", jsonString);
                     }
 
-                    if (commonId.Equals("RedirectToLoginScreen", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("RedirectToLoginScreen", StringComparison.OrdinalIgnoreCase))
                     {
                         this.caregivers = null;
                         this.carerModeActive = false;
@@ -686,31 +685,31 @@ namespace JalnoTec.Droid
                         layoutScreen.InitializeWhiteLabelAppearance();
                     }
 
-                    if (commonId.Equals("PerformTimeZoneCheckAndPotentialUpdate", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("PerformTimeZoneCheckAndPotentialUpdate", StringComparison.OrdinalIgnoreCase))
                     {
                         Timezone.GetInstance(this).PerformTimeZoneCheckAndPotentialUpdate();
                         return;
                     }
 
-                    if (commonId.Equals("ShowTimeZoneChangeNotification", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ShowTimeZoneChangeNotification", StringComparison.OrdinalIgnoreCase))
                     {
                         Timezone.GetInstance(this).ShowTimeZoneChangeNotification();
                         return;
                     }
 
-                    if (commonId.Equals("RegisterForPushNotifications", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("RegisterForPushNotifications", StringComparison.OrdinalIgnoreCase))
                     {
                         FirebaseMessaging.Instance.GetToken().AddOnCompleteListener(this);
                         return;
                     }
 
-                    if (commonId.Equals("KillAppOnMinimize", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("KillAppOnMinimize", StringComparison.OrdinalIgnoreCase))
                     {
                         Core.Constants.Global.AppStateSettings.WEB_VIEW_READY = false;
                         return;
                     }
 
-                    if (commonId.Equals("ActivateCareGiverMode", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ActivateCareGiverMode", StringComparison.OrdinalIgnoreCase))
                     {
                         string[] caregiverArgs = Regex.Split(jsonString, "\\|\\|");
                         if ((caregiverArgs.Length != 0) && ((caregiverArgs)[0] != ""))
@@ -734,7 +733,7 @@ namespace JalnoTec.Droid
                     }
 
                     // Spawns a url on an external browser
-                    if (commonId.Equals("SpawnExternalUrl", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SpawnExternalUrl", StringComparison.OrdinalIgnoreCase))
                     {
                         if (!jsonString.StartsWith("https://") && !jsonString.StartsWith("http://"))
                         {
@@ -752,7 +751,7 @@ namespace JalnoTec.Droid
                     }
 
                     // Spawns a mail app with supplied content for send.
-                    if (commonId.Equals("SendEmail", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SendEmail", StringComparison.OrdinalIgnoreCase))
                     {
                         if (!string.IsNullOrEmpty(jsonString))
                         {
@@ -766,8 +765,7 @@ namespace JalnoTec.Droid
                                 emailParameter.TryGetValue("subject", out string subject);
                                 emailParameter.TryGetValue("content", out string content);
 
-                                string[] ButtonClickmessage = new string[] { to };
-                                intent.PutExtra(Intent.ExtraEmail, ButtonClickmessage);
+                                intent.PutExtra(Intent.ExtraEmail, new string[] { to });
                                 if (!string.IsNullOrEmpty(subject))
                                 {
                                     intent.PutExtra(Intent.ExtraSubject, subject.Replace("%20", " "));
@@ -791,7 +789,7 @@ namespace JalnoTec.Droid
                     }
 
                     // Spawns the phone caller with a supplied phone number.
-                    if (commonId.Equals("CallPhoneNumber", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("CallPhoneNumber", StringComparison.OrdinalIgnoreCase))
                     {
                         if (!string.IsNullOrEmpty(jsonString))
                         {
@@ -813,7 +811,7 @@ namespace JalnoTec.Droid
                     }
 
                     // SET MEMBER NAME
-                    if (commonId.Equals("SetMemberName", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SetMemberName", StringComparison.OrdinalIgnoreCase))
                     {
                         string[] memberArgs = Regex.Split(jsonString, "\\|\\|\\|");
                         Core.Constants.Global.AppStateSettings.ActiveUser = memberArgs[0];
@@ -821,7 +819,7 @@ namespace JalnoTec.Droid
                     }
 
                     // Spawn a map app configured with supplied location co-ords.
-                    if (commonId.Equals("SpawnMap", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SpawnMap", StringComparison.OrdinalIgnoreCase))
                     {
                         string[] mapArgs = Regex.Split(jsonString, "\\|\\|\\|");
                         Android.Net.Uri uri = Android.Net.Uri.Parse("http://maps.google.com/maps?q=" + mapArgs[0] + "&t=m");
@@ -842,7 +840,7 @@ namespace JalnoTec.Droid
                     }
 
                     // Spawn a map app configured with supplied location co-ords.
-                    if (commonId.Equals("SpawnMapDirections", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SpawnMapDirections", StringComparison.OrdinalIgnoreCase))
                     {
                         string[] mapArgs = Regex.Split(jsonString, "\\|\\|\\|");
                         Android.Net.Uri uri = null;
@@ -877,14 +875,14 @@ namespace JalnoTec.Droid
                     }
 
                     // Pass back data to the caller web container.
-                    if (commonId.Equals("TakeMyMeds_RetrieveData", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeMyMeds_RetrieveData", StringComparison.OrdinalIgnoreCase))
                     {
                         TakeMyMeds.PassTakeMyMedsNotifications(this);
 
                         if (Core.Constants.Global.AppStateSettings.checkBatteryOptimizationWhileLoadingAlarmSetting)
                         {
                             Core.Constants.Global.AppStateSettings.checkBatteryOptimizationWhileLoadingAlarmSetting = false;
-                            batteryOptimizationService.RequestIgnoreBatteryOptimization(commonId, "");
+                            batteryOptimizationService.RequestIgnoreBatteryOptimization(actionName, "");
                         }
                         else
                         {
@@ -894,39 +892,39 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("TakeMyMeds_DefaultData", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeMyMeds_DefaultData", StringComparison.OrdinalIgnoreCase))
                     {
                         TakeMyMeds.TakeMyMeds_ResetToDefault(this);
                         TakeMyMeds.PassTakeMyMedsNotifications(this);
                         return;
                     }
 
-                    if (commonId.Equals("TakeMyMeds_SaveNotification", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeMyMeds_SaveNotification", StringComparison.OrdinalIgnoreCase))
                     {
-                        batteryOptimizationService.RequestIgnoreBatteryOptimization(commonId, jsonString);
+                        batteryOptimizationService.RequestIgnoreBatteryOptimization(actionName, jsonString);
                         return;
                     }
 
                     // Saves the notification alert to the preference
-                    if (commonId.Equals("TakeMyMeds_SaveAlertSound", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeMyMeds_SaveAlertSound", StringComparison.OrdinalIgnoreCase))
                     {
                         TakeMyMeds.TakeMyMeds_SaveAlert(this, jsonString);
                         return;
                     }
 
-                    if (commonId.Equals("TakeMyMeds_SavePrivacyMode", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeMyMeds_SavePrivacyMode", StringComparison.OrdinalIgnoreCase))
                     {
                         TakeMyMeds.TakeMyMeds_SavePrivacyMode(this, jsonString);
                         return;
                     }
 
-                    if (commonId.Equals("TakeMyMeds_DeleteNotification", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeMyMeds_DeleteNotification", StringComparison.OrdinalIgnoreCase))
                     {
                         TakeMyMeds.TakeMyMeds_DeleteNotification(this, int.Parse(jsonString));
                         return;
                     }
 
-                    if (commonId.Equals("RateApp", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("RateApp", StringComparison.OrdinalIgnoreCase))
                     {
                         Dictionary<string, string> reviewDictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonString);
                         reviewDictionary.TryGetValue("isInAppReviewEnabled", out var isInAppReviewEnabledString);
@@ -949,15 +947,15 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("ShowRichMessage", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ShowRichMessage", StringComparison.OrdinalIgnoreCase))
                     {
-                        string[] richMsgUrl = Regex.Split(jsonString, "\\-\\-\\-");
-                        messageService.ShowRichMessage(richMsgUrl, this);
+                        string[] messageParts = Regex.Split(jsonString, "\\-\\-\\-");
+                        messageService.ShowRichMessage(messageParts, this);
                         return;
                     }
 
                     // SavePharmacyLogoToCache
-                    if (commonId.Equals("SavePharmacyLogoToCache", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SavePharmacyLogoToCache", StringComparison.OrdinalIgnoreCase))
                     {
                         string filename = jsonString;
                         if (!Preferences.GetInstance(this).LoadStringPreference("pharmacyLogoName").Equals(filename) || pharmacyService.GetPharmacyLogo() == null)
@@ -969,7 +967,7 @@ namespace JalnoTec.Droid
                     }
 
                     // Toggles the GPS services
-                    if (commonId.Equals("ToggleGPS", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ToggleGPS", StringComparison.OrdinalIgnoreCase))
                     {
                         if (jsonString.Equals("0"))
                         {
@@ -991,14 +989,14 @@ namespace JalnoTec.Droid
                     }
 
                     // Allow push notifications
-                    if (commonId.Equals("AllowNotification", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("AllowNotification", StringComparison.OrdinalIgnoreCase))
                     {
                         var didAllowNotification = NotificationManagerCompat.From(this).AreNotificationsEnabled();
                         if (!didAllowNotification && jsonString.Equals("1"))
                         {
                             Intent intent = new Intent();
                             intent.SetAction(Android.Provider.Settings.ActionAppNotificationSettings);
-                            if ((int)Build.VERSION.SdkInt >= 26)
+                            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                             {
                                 intent.PutExtra(Android.Provider.Settings.ExtraAppPackage, this.PackageName);
                             }
@@ -1021,21 +1019,21 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("PromptRateAppDialog", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("PromptRateAppDialog", StringComparison.OrdinalIgnoreCase))
                     {
                         RateAppDialogFragment ratedAppDialog = new RateAppDialogFragment();
                         ratedAppDialog.Cancelable = true;
                         ratedAppDialog.Show(this.SupportFragmentManager, "");
                     }
 
-                    if (commonId.Equals("LikeOnFacebook", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("LikeOnFacebook", StringComparison.OrdinalIgnoreCase))
                     {
                         Utilities.LikeUsOnFacebook();
                         return;
                     }
 
                     // Launch the package camera app in order to take a photo of the script.
-                    if (commonId.Equals("TakeScriptPhoto", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeScriptPhoto", StringComparison.OrdinalIgnoreCase))
                     {
                         if (mIsCameraOpen)
                             return;
@@ -1050,8 +1048,7 @@ namespace JalnoTec.Droid
 
                             try
                             {
-                                Java.IO.File dir = ExternalCacheDir;
-                                Java.IO.File photoFile = Java.IO.File.CreateTempFile(newPhotoId, ".jpg", dir);
+                                Java.IO.File photoFile = Java.IO.File.CreateTempFile(newPhotoId, ".jpg", ExternalCacheDir);
                                 newPhotoData.mCurrentPhotoPath = "file:" + photoFile.AbsolutePath;
 
                                 if (newPhotoData.mCurrentPhotoPath != null)
@@ -1105,7 +1102,7 @@ namespace JalnoTec.Droid
                         return;
                     }
 
-                    if (commonId.Equals("ForceReskin", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ForceReskin", StringComparison.OrdinalIgnoreCase))
                     {
                         string[] skinArgs = Regex.Split(jsonString, "\\|\\|\\|");
                         if (Core.Constants.Global.AppStateSettings.whiteLabelName != skinArgs[0])
@@ -1117,60 +1114,60 @@ namespace JalnoTec.Droid
                         }
                         return;
                     }
-                    if (commonId.Equals("BarcodeScanner", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("BarcodeScanner", StringComparison.OrdinalIgnoreCase))
                     {
                         barcodeService.BarcodeScan();
                         return;
                     }
-                    if (commonId.Equals("saveSleepDiaryNotification", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("saveSleepDiaryNotification", StringComparison.OrdinalIgnoreCase))
                     {
-                        batteryOptimizationService.RequestIgnoreBatteryOptimization(commonId, jsonString);
+                        batteryOptimizationService.RequestIgnoreBatteryOptimization(actionName, jsonString);
                         PostActionToWebView("saveSleepDiaryNotification", true, null);
                         return;
                     }
-                    if (commonId.Equals("deleteSleepDiaryNotification", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("deleteSleepDiaryNotification", StringComparison.OrdinalIgnoreCase))
                     {
                         SleepDiaryAlarm.DeleteSleepDiaryNotificationByResponseId(this, jsonString);
                         PostActionToWebView("deleteSleepDiaryNotification", true, null);
                         return;
                     }
-                    if (commonId.Equals("saveSleepDiaryResponse", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("saveSleepDiaryResponse", StringComparison.OrdinalIgnoreCase))
                     {
                         SleepDiaryQuestionnaire.SaveSleepDiaryResponse(this, jsonString);
                         PostActionToWebView("saveSleepDiaryResponse", true, null);
                         return;
                     }
-                    if (commonId.Equals("deleteSleepDiaryResponse", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("deleteSleepDiaryResponse", StringComparison.OrdinalIgnoreCase))
                     {
-                        SleepDiaryQuestionnaire.DeleteSleepDiaryResponseByResponseId(this, jsonString);
+                        SleepDiaryQuestionnaire.DeleteSleepDiaryResponseByDiaryId(this, jsonString);
                         PostActionToWebView("deleteSleepDiaryResponse", true, null);
                         return;
                     }
-                    if (commonId.Equals("getAllSleepDiaryNotifications", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("getAllSleepDiaryNotifications", StringComparison.OrdinalIgnoreCase))
                     {
                         var result = SleepDiaryAlarm.LoadAllSleepDiaryNotifications(context).ToString();
                         PostActionToWebView("getAllSleepDiaryNotifications", JsonConvert.DeserializeObject(result), null);
                         return;
                     }
-                    if (commonId.Equals("getSleepDiaryNotificationByResponseId", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("getSleepDiaryNotificationByResponseId", StringComparison.OrdinalIgnoreCase))
                     {
                         var result = SleepDiaryAlarm.GetSleepDiaryNotification(context, jsonString).ToString();
                         PostActionToWebView("getSleepDiaryNotificationByResponseId", JsonConvert.DeserializeObject(result), null);
                         return;
                     }
-                    if (commonId.Equals("getAllSleepDiaryResponses", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("getAllSleepDiaryResponses", StringComparison.OrdinalIgnoreCase))
                     {
-                        var result = SleepDiaryQuestionnaire.getAllSleepDiaryResponses(context).ToString();
+                        var result = SleepDiaryQuestionnaire.GetAllSleepDiaryResponses(context).ToString();
                         PostActionToWebView("getAllSleepDiaryResponses", JsonConvert.DeserializeObject(result), null);
                         return;
                     }
-                    if (commonId.Equals("getSleepDiaryResponseByResponseId", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("getSleepDiaryResponseByResponseId", StringComparison.OrdinalIgnoreCase))
                     {
-                        var result = SleepDiaryQuestionnaire.GetAllSleepDiaryResponsesByResponseId(context, jsonString).ToString();
+                        var result = SleepDiaryQuestionnaire.GetSleepDiaryResponseByResponseId(context, jsonString).ToString();
                         PostActionToWebView("getSleepDiaryResponseByResponseId", JsonConvert.DeserializeObject(result), null);
                         return;
                     }
-                    if (commonId.Equals("TakeMyMeds_RetrieveData_And_CheckBatteryOptimization", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("TakeMyMeds_RetrieveData_And_CheckBatteryOptimization", StringComparison.OrdinalIgnoreCase))
                     {
                         TakeMyMeds.PassTakeMyMedsNotifications(this);
 
@@ -1202,13 +1199,13 @@ namespace JalnoTec.Droid
 
                         return;
                     }
-                    if (commonId.Equals("SleepDiary_DefaultData", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("SleepDiary_DefaultData", StringComparison.OrdinalIgnoreCase))
                     {
                         SleepDiaryAlarm.DisableAllSleepDiaryNotifications(this);
                         return;
                     }
                     // Get application information
-                    if (commonId.Equals("AppInfo", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("AppInfo", StringComparison.OrdinalIgnoreCase))
                     {
                         var appInfo = new Dictionary<string, string> { { "appPlatform", "Android" }, { "framework", "Xamarin" },
                             { "oSVersion", Build.VERSION.Sdk }, { "deviceModel", Build.Model },
@@ -1217,13 +1214,13 @@ namespace JalnoTec.Droid
                         return;
                     }
                     // Get Gps Location
-                    if (commonId.Equals("GetGpsLocation", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("GetGpsLocation", StringComparison.OrdinalIgnoreCase))
                     {
                         LocationServices.InitiateLocationServices(context);
                         return;
                     }
                     // Get Gps Permission Status
-                    if (commonId.Equals("GpsLocationStatus", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("GpsLocationStatus", StringComparison.OrdinalIgnoreCase))
                     {
                         // Update latest status
                         LocationServices.GetLocationStatus(context);
@@ -1231,13 +1228,13 @@ namespace JalnoTec.Droid
                         return;
                     }
                     // Exit application
-                    if (commonId.Equals("ExitApp", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ExitApp", StringComparison.OrdinalIgnoreCase))
                     {
                         this.FinishAffinity();
                         return;
                     }
                     // Check notification
-                    if (commonId.Equals("NotificationReady", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("NotificationReady", StringComparison.OrdinalIgnoreCase))
                     {
                         Core.Constants.Global.APP_NOTIFICATION_READY = "true".Equals(jsonString, StringComparison.OrdinalIgnoreCase);
 
@@ -1247,7 +1244,7 @@ namespace JalnoTec.Droid
                         return;
                     }
                     // Keep Login / Simplelogin
-                    if (commonId.Equals("KeepLogin", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("KeepLogin", StringComparison.OrdinalIgnoreCase))
                     {
                         if (Preferences.GetInstance(this).LoadStringPreference("KeepLogin") != jsonString)
                         {
@@ -1256,7 +1253,7 @@ namespace JalnoTec.Droid
                         return;
                     }
                     // Set goes to offline mode for background
-                    if (commonId.Equals("DEVICE_GOES_OFFLINE", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("DEVICE_GOES_OFFLINE", StringComparison.OrdinalIgnoreCase))
                     {
                         // Set offline status
                         if (bool.TryParse(jsonString, out bool status) && status)
@@ -1266,20 +1263,20 @@ namespace JalnoTec.Droid
                         }
                         return;
                     }
-                    if (commonId.Equals("GetOfflineStatus", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("GetOfflineStatus", StringComparison.OrdinalIgnoreCase))
                     {
                         PostActionToWebView("GetOfflineStatus", lastOfflineStatus, null);
                         return;
                     }
                     // Get WhilteLabelName
-                    if (commonId.Equals("GetWhiteLabelName", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("GetWhiteLabelName", StringComparison.OrdinalIgnoreCase))
                     {
                         var data = new { whiteLabelName = JalnoTec.Droid.Settings.Preferences.GetInstance(Android.App.Application.Context).LoadStringPreference("whiteLabelName") };
                         PostActionToWebView("GetWhiteLabelName", data, null);
                         return;
                     }
                     // Offline mode request from webview
-                    if (commonId.Equals("OfflineMode_Request", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("OfflineMode_Request", StringComparison.OrdinalIgnoreCase))
                     {
                         var dictOfflineData = new Dictionary<string, object> { { "status", 500 }, { "data", "" } };
                         try
@@ -1328,25 +1325,25 @@ namespace JalnoTec.Droid
                         return;
                     }
                     // Sign in External Auth Provider
-                    if (commonId.Equals("ExternalSignInRequest", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ExternalSignInRequest", StringComparison.OrdinalIgnoreCase))
                     {
                         authService.HandleExternalAuth(jsonString);
                         return;
                     }
                     // Sign out External Auth Provider
-                    if (commonId.Equals("ExternalLogoutRequest", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("ExternalLogoutRequest", StringComparison.OrdinalIgnoreCase))
                     {
-                        authService.HandlerExternalLogout(jsonString);
+                        authService.HandleExternalLogout(jsonString);
                         return;
                     }
                     // check whether support custom tabs
-                    if (commonId.Equals("IsSupportedCustomTabsRequest", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("IsSupportedCustomTabsRequest", StringComparison.OrdinalIgnoreCase))
                     {
                         PostActionToWebView("IsSupportedCustomTabsRequest", IsSupportCustomTabs(), null);
                         return;
                     }
                     // WebView reload
-                    if (commonId.Equals("WebViewReload", StringComparison.OrdinalIgnoreCase))
+                    if (actionName.Equals("WebViewReload", StringComparison.OrdinalIgnoreCase))
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
@@ -1576,7 +1573,7 @@ namespace JalnoTec.Droid
         {
             if ((int)Android.OS.Build.VERSION.SdkInt >= 28)
             {
-                return new ActivityManager.TaskDescription(brandAppName, (int)icon, color);
+                return new ActivityManager.TaskDescription(brandAppName, icon, color);
             }
             return new ActivityManager.TaskDescription(brandAppName, bm, color);
         }
@@ -1647,39 +1644,39 @@ namespace JalnoTec.Droid
 
                     int orientation = Utilities.GetImageOrientation(this, data.mCurrentPhotoPath);
 
-                    Bitmap bitmap2;
+                    Bitmap processedBitmap;
                     Bitmap bitmap = null;
 
                     bitmap = Android.Provider.MediaStore.Images.Media.GetBitmap(MainActivity.context.ContentResolver, Android.Net.Uri.Parse(data.mCurrentPhotoPath));
                     Java.IO.File file = new
                     Java.IO.File(Android.Net.Uri.Parse(data.mCurrentPhotoPath).Path);
-                    bool flag = file.Delete();
+                    file.Delete();
 
                     // Fix rotate image
                     if (orientation > 0)
                     {
                         Matrix matrix = new Matrix();
                         matrix.PostRotate(orientation);
-                        bitmap2 = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
+                        processedBitmap = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
                     }
                     else
                     {
-                        bitmap2 = bitmap;
+                        processedBitmap = bitmap;
                     }
 
                     // Resize image
-                    if (bitmap2.Width > bitmap2.Height)
+                    if (processedBitmap.Width > processedBitmap.Height)
                     {
-                        bitmap2 = Bitmap.CreateScaledBitmap(bitmap2, (int)(1024 * ((float)bitmap2.Width / (float)bitmap2.Height)), 1024, false);
+                        processedBitmap = Bitmap.CreateScaledBitmap(processedBitmap, (int)(1024 * ((float)processedBitmap.Width / (float)processedBitmap.Height)), 1024, false);
                     }
                     else
                     {
-                        bitmap2 = Bitmap.CreateScaledBitmap(bitmap2, 1024, (int)(1024 * ((float)bitmap2.Height / (float)bitmap2.Width)), false);
+                        processedBitmap = Bitmap.CreateScaledBitmap(processedBitmap, 1024, (int)(1024 * ((float)processedBitmap.Height / (float)processedBitmap.Width)), false);
                     }
 
                     // Encode image to base64 string
                     MemoryStream byteArrayOutputStream = new MemoryStream();
-                    bitmap2.Compress(Bitmap.CompressFormat.Jpeg, 100, byteArrayOutputStream);
+                    processedBitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, byteArrayOutputStream);
                     string imageString = System.Convert.ToBase64String(byteArrayOutputStream.ToArray());
 
                     PostActionToWebView("TakeScriptPhoto", imageString, null);
@@ -1817,7 +1814,7 @@ namespace JalnoTec.Droid
 
         public void PostActionToWebView<T>(string name, T value, Dictionary<string, object> options = null)
         {
-            if (!commonDict.TryGetValue(name, out string actionId))
+            if (!pendingActionIds.TryGetValue(name, out string actionId))
             {
                 return;
             }
@@ -1835,7 +1832,7 @@ namespace JalnoTec.Droid
             // Post message to webview
             WrapperWebView.EvaluateJavascript(responseToWebView);
 
-            commonDict.Remove(name);
+            pendingActionIds.Remove(name);
         }
 
         public void PostNotificationToWebView<T>(string kind, T value, Dictionary<string, object> options = null)
@@ -1959,7 +1956,7 @@ namespace JalnoTec.Droid
             }
         }
 
-        public KeyguardManager mgr;
+        public KeyguardManager keyguardManager;
 
         public Dialog dialog;
 
@@ -1991,7 +1988,7 @@ namespace JalnoTec.Droid
 
         private static string scriptRunAfter = string.Empty;
         
-        private static Dictionary<string, string> commonDict = new Dictionary<string, string>();
+        private static Dictionary<string, string> pendingActionIds = new Dictionary<string, string>();
         
         private bool lastOfflineStatus = false;
 
